@@ -1,0 +1,81 @@
+using UnityEngine;
+
+namespace Fennevo
+{
+    public class Maths
+    {
+        /// <summary>
+        /// Returns true if the number is inside the range from min to max. For example: 4 in (3, 6) returns true and (6, 3) returns false.
+        /// </summary>
+        public static bool IsBetween(float value, float min, float max)
+        {
+            // Both bounds are inclusive, and min must not be greater than max.
+            return value >= min && value <= max;
+        }
+
+        public static float SmoothStart(float value)
+        {
+            return value * value;
+        }
+
+        public static float SmoothStartCubic(float value)
+        {
+            return value * value * value;
+        }
+
+        /// <summary>
+        /// Reduce the change as much it get further the starting point, this is used to ease an action to get slower in the end.
+        /// </summary>
+        public static float SmoothStop(float value)
+        {
+            // Example: 0.5 gives 0.75. Stays within 0 to 1 for input between 0 and 1.
+            return 2 * value - value * value;
+        }
+
+        public static float SmoothStopCubic(float value)
+        {
+            // Not the cubic mirror of SmoothStartCubic: 1 gives 1, but 0.5 gives 0.875 and 0.9
+            // gives about 1.071.
+            return 2 * value - value * value * value;
+        }
+
+
+        /// <summary>
+        /// Returns a random value between the limits - offset
+        /// </summary>
+        public static int RandomWithin(int min, int max, int offset = 0)
+        {
+            // Takes offset off max when positive and adds its size to min when negative. The int
+            // Range excludes max.
+            return offset > 0 ? Random.Range(min, max - offset) : Random.Range(min - offset, max);
+        }
+
+        public static float RoundToDecimals(float value, int decimalPlaces)
+        {
+            float exponent = Mathf.Pow(10f, decimalPlaces);
+            // Example: 1.256 with 2 places gives 125.6, rounded to 126, then 1.26. Large values or
+            // many places overflow the int.
+            return (Mathf.RoundToInt(value * exponent) / exponent);
+        }
+
+        public static float FloorToDecimals(float value, int decimalPlaces)
+        {
+            float exponent = Mathf.Pow(10f, decimalPlaces);
+            return (Mathf.FloorToInt(value * exponent) / exponent);
+        }
+
+        public static float CeilToDecimals(float value, int decimalPlaces)
+        {
+            float exponent = Mathf.Pow(10f, decimalPlaces);
+            return (Mathf.CeilToInt(value * exponent) / exponent);
+        }
+
+        public static float Loop(float value, float change, float min = 0f, float max = 1f)
+        {
+            float newValue = value + change;
+            // Above max it retries with change reduced by max, and below min it clamps to min.
+            // Example: 0.8 + 0.5 retries with -0.5 and gives 0.3.
+            return newValue <= max ? Mathf.Max(min, newValue) : Loop(value, change - max, min, max);
+        }
+    }
+}
