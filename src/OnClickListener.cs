@@ -10,7 +10,6 @@ using MEC;
 using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.Events;
-using DropnUp.System;
 
 public class OnClickListener : BaseBehaviour {
   [FoldoutGroup("Button")]
@@ -92,7 +91,7 @@ public class OnClickListener : BaseBehaviour {
       RaycastHit hit = new RaycastHit();
       for (int i = 0; i < Input.touchCount; i++) {
         if (Input.GetTouch(i).phase.Equals(TouchPhase.Began)) {
-          if (Physics.Raycast(MainCamera.ScreenPointToRay(Input.GetTouch(i).position), out hit)) {
+          if (Physics.Raycast(DropnUp.System.MainCamera.ScreenPointToRay(Input.GetTouch(i).position), out hit)) {
             // Several listeners may forward the same touch to the same object, so isClicking and
             // the cooldown keep the target from firing twice.
             hit.transform.gameObject.SendMessage("OnMouseDown");

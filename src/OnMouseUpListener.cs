@@ -9,7 +9,6 @@ using MEC;
 using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.Events;
-using DropnUp.System;
 
 public class OnMouseUpListener : BaseBehaviour {
   [FoldoutGroup("Button")]
@@ -54,11 +53,11 @@ public class OnMouseUpListener : BaseBehaviour {
       RaycastHit hit = new RaycastHit();
       for (int i = 0; i < Input.touchCount; i++) {
         if (Input.GetTouch(i).phase.Equals(TouchPhase.Began)) {
-          if (Physics.Raycast(MainCamera.ScreenPointToRay(Input.GetTouch(i).position), out hit)) {
+          if (Physics.Raycast(DropnUp.System.MainCamera.ScreenPointToRay(Input.GetTouch(i).position), out hit)) {
             hit.transform.gameObject.SendMessage("OnMouseDown");
           }
         } else if (Input.GetTouch(i).phase.Equals(TouchPhase.Ended)) {
-          if (Physics.Raycast(MainCamera.ScreenPointToRay(Input.GetTouch(i).position), out hit)) {
+          if (Physics.Raycast(DropnUp.System.MainCamera.ScreenPointToRay(Input.GetTouch(i).position), out hit)) {
             hit.transform.gameObject.SendMessage("OnMouseUp");
           }
         }

@@ -150,7 +150,7 @@ namespace DropnUp
 			{
 				// Moves by the difference from the offset already applied, so calling this again
 				// with the same offset does not stack.
-				ObjectManager.MoveY(gameObject, offset - appliedOffset);
+				Fennevo.ObjectManager.MoveY(gameObject, offset - appliedOffset);
 			}
 			else
 			{

@@ -173,7 +173,7 @@ namespace DropnUp
             {
                 InGameMenu.Instance.gameplayMessageShadow.gameObject.SetActive(true);
             }
-            Audio.SFX.OnAchievementUnlocked();
+            Fennevo.Audio.SFX.OnAchievementUnlocked();
             unlockedTitleUI.text = I2.Loc.LocalizationManager
                 .GetTranslation($"Achievement/Title/{name.Replace("& ", string.Empty)}");
             unlockedIcon.material = Theme.instance.GetPiece(name).PreviewMaterial;

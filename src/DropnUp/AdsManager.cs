@@ -9,7 +9,6 @@ using GoogleMobileAds.Api.Mediation.IronSource;
 using GoogleMobileAds.Api.Mediation.UnityAds;
 using Sirenix.OdinInspector;
 using UnityEngine;
-using VoxelBusters.NativePlugins.UI;
 
 namespace DropnUp {
     public class AdsManager : MonoBehaviour {

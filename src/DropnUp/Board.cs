@@ -626,7 +626,7 @@ namespace DropnUp
 				EnableControls();
 
 			HighscoreParticles.Instance.StopImmediate();
-			pieceLauncher.PresentNewPiece(pieceToPlaceFirst:-1);
+			pieceLauncher.PresentNewPiece(targetScaleFactor:-1);
 			Timing.RunCoroutine(_GenerateGrid());
 		}
 
@@ -786,7 +786,7 @@ namespace DropnUp
 
 			// The piece in the launcher is replaced by a fresh one.
 			pieceLauncher.RemoveLaunchingPiece(true);
-			pieceLauncher.PresentNewPiece(pieceToPlaceFirst:2);
+			pieceLauncher.PresentNewPiece(targetScaleFactor:2);
 
 			// The special piece gets frozen rotation and a special material. When it is released,
 			// OnPieceReleased also freezes its x and fixes it after 2 s.
@@ -946,7 +946,7 @@ namespace DropnUp
 		    Score += delta;
 
 			if (Player.Instance.data.hasCompletedTutorial)
-				InGameMenu.ShowTextAt(delta.ToString(), CenteredMessagePosition, sizeInPixels:26, fadeInDuration:1f, fadeOutDuration: 13.5f, pixelsPerUnity: 0.5f);
+				InGameMenu.ShowTextAt(delta.ToString(), CenteredMessagePosition, fontSize:26, shadow: false, duration:1f, moveSpeed: 13.5f, targetScale: 0.5f);
 
 		    RemainingLives--;
 		}
@@ -991,7 +991,7 @@ namespace DropnUp
 			if (screenPos.y < 0)
 		    	position.y = ground.transform.position.y - 1.5f;
 
-			InGameMenu.ShowTextAt(text, position, sizeInPixels:20, fadeInDuration:1f, fadeOutDuration: 13.5f, pixelsPerUnity: 0.5f);
+			InGameMenu.ShowTextAt(text, position, fontSize:20, shadow: false, duration:1f, moveSpeed: 13.5f, targetScale: 0.5f);
 		}
 
 		public void ShowTextAbovePiece(GamePiece piece, int value, int linesIncreased)
@@ -1021,7 +1021,7 @@ namespace DropnUp
 
 				if (isRunning && InGameMenu.Instance != null)
 				{
-					InGameMenu.ShowTextAt(ScriptLocalization.Line + " " + LineReached, CenteredMessagePosition, sizeInPixels:18, italic: true, fadeInDuration:1.25f, fadeOutDuration: 0, pixelsPerUnity:1.4f);
+					InGameMenu.ShowTextAt(ScriptLocalization.Line + " " + LineReached, CenteredMessagePosition, fontSize:18, shadow: true, duration:1.25f, moveSpeed: 0, targetScale:1.4f);
 				}
 			});
 		}
@@ -1053,7 +1053,7 @@ namespace DropnUp
 				builder.Append(ScriptLocalization.Bonus);
 				builder.Append("</size>");
 
-				InGameMenu.ShowTextAt(builder.ToString(), CenteredMessagePosition, sizeInPixels:26, italic: true, fadeInDuration:2f, fadeOutDuration: 0, pixelsPerUnity:1.1f);
+				InGameMenu.ShowTextAt(builder.ToString(), CenteredMessagePosition, fontSize:26, shadow: true, duration:2f, moveSpeed: 0, targetScale:1.1f);
 			});
 		}
 

@@ -1,4 +1,3 @@
-using DropnUp.Serializables;
 using Fennevo.Responsive;
 using MEC;
 using Sirenix.OdinInspector;
@@ -289,7 +288,7 @@ namespace DropnUp {
         /// The duration of the smooth transition from the current amount to the amount specified.
         /// Input 0 to avoid smooth transition.
         /// </param>
-        public void SetChromaticAberration(float amount, float transitionDuration) {
+        public void SetChromaticAberration(float amount, float transitionDuration = 0f) {
             // Exact float equality is used, so only an identical amount skips the work.
             if (chromaticAberration == null || amount.Equals(chromaticAberration.chromaticAberration)) {
                 return;

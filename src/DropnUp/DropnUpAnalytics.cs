@@ -8,7 +8,6 @@ using JsonFx.Json;
 using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.Purchasing;
-using Button = Fennevo.AdaptiveUI.Button;
 using Mathf = UnityEngine.Mathf;
 
 namespace DropnUp {
@@ -364,7 +363,7 @@ namespace DropnUp {
             );
         }
 
-        public static void SendGameEvent(string name, bool hasCompleted, params Parameter[] parameters)
+        public static void SendGameEvent(string name, bool hasCompleted = false, params Parameter[] parameters)
         {
             // Level stats
             parameters = (from param in parameters

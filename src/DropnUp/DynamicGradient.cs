@@ -236,7 +236,7 @@ namespace DropnUp
         }
 
         // Adds changes (If the two color are their defaults, this changes the entire gradient at once)
-        public static void Change (float hueChange, float saturationChange, float brightnessChange)
+        public static void Change (float hueChange, float saturationChange = 0f, float brightnessChange = 0f)
         {
             DynamicGradient d = Instance;
             Color.RGBToHSV(d.topColor, out float h, out float s, out float b);

@@ -186,8 +186,8 @@ namespace DropnUp
             InAnimator.Instance.FadeOut(canvas, 1f);
             StopCountdownSound();
             AdsManager.Instance.ShowRewardedAd(
-                onRewarded: () => { Instance.grantReward = true; },
-                onCancelled: () => { Instance.rewardCancelled = true; }
+                onSuccess: () => { Instance.grantReward = true; },
+                onFail: () => { Instance.rewardCancelled = true; }
             );
         }
 

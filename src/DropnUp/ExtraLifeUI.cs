@@ -64,7 +64,7 @@ namespace DropnUp
             Music.Instance.VolumeFactor = musicVolumeFactor;
 
             if (blur)
-                CameraManager.Instance.SetBlur(true, undoPrevious: true);
+                CameraManager.Instance.SetBlur(true, transition: true);
         }
 
         void OnDisable()
@@ -73,7 +73,7 @@ namespace DropnUp
             Music.Instance.VolumeFactor = 1;
 
             if (blur)
-                CameraManager.Instance.SetBlur(false, undoPrevious: true);
+                CameraManager.Instance.SetBlur(false, transition: true);
         }
 
         /// <summary>
@@ -87,7 +87,7 @@ namespace DropnUp
                 InAnimator.Instance.FadeInOut(
                     brightOverlay,
                     skyBrightDuration,
-                    onComplete: () => {
+                    onTransitionEnd: () => {
                         brightOverlay.SetActive(false);
                     }
                 );

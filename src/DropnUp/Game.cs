@@ -63,7 +63,7 @@ namespace DropnUp {
 		/// their callbacks to that same operation instead of starting a second load.
 		/// </summary>
 		static AsyncOperation sceneLoader;
-		public static void Start(PieceProfile piece, Action onGameStarted, params GameIntro.Message[] messages){
+		public static void Start(PieceProfile piece, Action onGameStarted = null, params GameIntro.Message[] messages){
 			// when game scene is loaded
 			Action onSceneLoaded = () => {
 				// make the game scene active

@@ -192,7 +192,7 @@ namespace DropnUp
                 message.tag = "Gameplay Message";
                 message.text = messages[a].text;
                 message.fontSize = messages[a].size;
-                InAnimator.Instance.FadeInOut(message.gameObject, messages[a].duration, onComplete: () => {
+                InAnimator.Instance.FadeInOut(message.gameObject, messages[a].duration, onTransitionEnd: () => {
                     Destroy(message.gameObject);
                 });
 

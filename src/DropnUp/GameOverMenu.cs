@@ -79,6 +79,13 @@ namespace DropnUp {
 		[Required]
 		public GameObject newGameButtonIcon;
 
+		/// <summary>
+		/// The menu's info group, faded out and back in by RemoveAdsUI while it covers the menu.
+		/// </summary>
+		[FoldoutGroup("References")]
+		[Required]
+		public CanvasGroup infoCanvas;
+
 		[ToggleLeft]
 		public bool instantlyRemoveButtons = false;
 
@@ -103,7 +110,7 @@ namespace DropnUp {
 					// with dedicated music off, the theme keeps playing at volumeFactor instead.
 					Music.Pause(0.3f);
 					Timing.CallDelayed(0.6f, delegate {
-						Instance.musicSource = SFX.Play(gameOverMusic, loop: -1);
+						Instance.musicSource = SFX.Play(gameOverMusic, duration: -1);
 					});
 				}else
 					Music.Instance.VolumeFactor = volumeFactor;

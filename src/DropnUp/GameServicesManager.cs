@@ -122,12 +122,12 @@ namespace DropnUp
 			}
 		}
 
-		public void GetCompletedAchievements(Achievement.LoadAchievementsCompletion onLoadCompletion)
+		public void GetCompletedAchievements(VoxelBusters.NativePlugins.Achievement.LoadAchievementsCompletion onLoadCompletion)
 		{
 			NPBinding.GameServices.LoadAchievements(onLoadCompletion);
 		}
 
-		public static void LoadHighscore(System.Action<int> onComplete)
+		public static void LoadHighscore(global::System.Action<int> onComplete)
 		{
 			var leaderboardScoreController = NPBinding.GameServices.CreateLeaderboardWithGlobalID("Highscore");
 

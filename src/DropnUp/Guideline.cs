@@ -89,7 +89,7 @@ namespace DropnUp {
             scale.x = 0;
             // Once the shrink ends, Hide runs again with no duration and turns the renderer off.
             // The scale stays at zero X, so Show with no duration would draw it flat.
-            InAnimator.Instance.Scale(gameObject, transitionDuration, scale, new System.Action(() => { Hide(); }));
+            InAnimator.Instance.Scale(gameObject, transitionDuration, scale, new global::System.Action(() => { Hide(); }));
         }
 
         /// <summary>

@@ -40,5 +40,14 @@ namespace DropnUp {
             // Completion or failure comes back through OnPurchaseCompleted or OnPurchaseFailed.
             CodelessIAPStoreListener.Instance.InitiatePurchase(products.premium);
         }
+
+        /// <summary>
+        /// The product's price as the store shows it, in the player's currency, e.g. "$2.99".
+        /// Empty while the store does not know the product.
+        /// </summary>
+        public string GetPriceString(string productId) {
+            Product product = CodelessIAPStoreListener.Instance.GetProduct(productId);
+            return product != null ? product.metadata.localizedPriceString : string.Empty;
+        }
     }
 }

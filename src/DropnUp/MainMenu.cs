@@ -3,7 +3,6 @@ using UnityEngine;
 using MEC;
 using UnityEngine.UI;
 using UnityEngine.Analytics;
-using AmazingAssets.Gradient;
 using UnityEngine.SceneManagement;
 using Sirenix.OdinInspector;
 

@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using MEC;
 using UnityEngine.Analytics;
 using UnityEngine.SceneManagement;
-using AmazingAssets.Gradient;
 using Sirenix.OdinInspector;
 using Fennevo;
 

@@ -133,5 +133,26 @@ namespace DropnUp
                 lastSelectedIndex = index;
             }
         }
+
+        /// <summary>
+        /// Fades every item in, the way MainMenu reveals them.
+        /// </summary>
+        public void FadeIn()
+        {
+            foreach(PieceSelectorItem item in items)
+            {
+                item.gameObject.SetActive(true);
+                item.FadeIn();
+            }
+        }
+
+        /// <summary>
+        /// Fades every item out, the way MainMenu does when a game starts.
+        /// </summary>
+        public void FadeOut()
+        {
+            foreach(PieceSelectorItem item in items)
+                item.FadeOut();
+        }
     }
 }

@@ -1,6 +1,5 @@
 using Sirenix.OdinInspector;
 using UnityEngine;
-using Shapes;
 using MEC;
 using Fennevo.Audio;
 

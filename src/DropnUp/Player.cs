@@ -1,4 +1,3 @@
-using DropnUp.Serializables;
 using Fennevo.Data;
 using UnityEngine;
 

@@ -1,9 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
-using ChobiAssets.PTM;
 using UnityEngine.SceneManagement;
 using Fennevo;
-using Disappoint.Hem;
 using System;
 using MEC;
 using Sirenix.OdinInspector;

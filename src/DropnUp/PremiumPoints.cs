@@ -29,7 +29,7 @@ namespace DropnUp
         /// Steps one unit per interval, e.g. 10 to 13 shows 11, 12, 13 over three intervals; equal
         /// values change nothing.
         /// </summary>
-        private System.Collections.IEnumerator SequentiallyChangePoints(int from, int to)
+        private global::System.Collections.IEnumerator SequentiallyChangePoints(int from, int to)
         {
             var interval = new WaitForSeconds(pointChangeInterval);
             var change = to - from;

@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Sirenix.OdinInspector;
 using MEC;
-using Fennevo.ScriptableVariables;
 
 namespace DropnUp
 {
@@ -210,7 +209,7 @@ namespace DropnUp
                     // The reached goal becomes the base for the next bar.
                     startScore = RanksManager.NextRank.goal;
                     rankUpAnimator.enabled = true;
-                    HighscoreParticles.Instance.Play(continuous: false);
+                    HighscoreParticles.Instance.Play(withAudio: false);
 
                     Timing.CallDelayed(rankUpDuration, () =>
                     {
@@ -224,7 +223,7 @@ namespace DropnUp
                         if (newRankMessage != null)
                         {
                             // Hide game messages that could be shown simultaneously with this
-                            InGameMenu.ClearGameplayMessages(fade: true);
+                            InGameMenu.ClearGameplayMessages(activeOnly: true);
                             
                             // Show the message
                             newRankMessage.SetActive(true);
@@ -245,7 +244,7 @@ namespace DropnUp
                     if (!RanksManager.HasNextRank)
                     {
                         SFX.OnAchievementUnlocked();
-                        HighscoreParticles.Instance.Play(continuous: false);
+                        HighscoreParticles.Instance.Play(withAudio: false);
                     }
 
                     Timing.CallDelayed(rankUpDuration, () =>

@@ -7,7 +7,7 @@ using static Fennevo.Maths;
 
 namespace DropnUp
 {
-    [System.Serializable]
+    [global::System.Serializable]
     public struct RemoteConfigRewindPowerUpParams
     {
         public float refreshRate;

@@ -1,6 +1,5 @@
 using Fennevo;
 using Fennevo.Audio;
-using Fennevo.ScriptableVariables;
 using Sirenix.OdinInspector;
 using System;
 using UnityEngine;
@@ -90,7 +89,7 @@ namespace DropnUp
             if (rewardCancelled)
             {
                 rewardCancelled = false;
-                DropnUpAnalytics.OnRewindRefillRewardViewed(viewed: false);
+                DropnUpAnalytics.OnRewindRefillRewardViewed(granted: false);
                 Close();
             }
             else if (rewardGranted)
@@ -129,7 +128,7 @@ namespace DropnUp
             }
             else if (grantReward)
             {
-                DropnUpAnalytics.OnRewindRefillRewardViewed(viewed: true);
+                DropnUpAnalytics.OnRewindRefillRewardViewed(granted: true);
                 grantReward = false;
                 rewardGranted = true;
                 // Starts below zero so Reached(0) can be crossed on a later frame instead of on

@@ -31,13 +31,13 @@ namespace DropnUp
         public float maxPitch = 3;              // The max pitch for the update sound source
 
         // Shows the score progressively
-        public void StartAnimation(int score, System.Action onAnimationEnd)
+        public void StartAnimation(int score, global::System.Action onAnimationEnd)
         {
             Timing.RunCoroutine(_ProgressivelyShowScore(score, onAnimationEnd));
         }
 
         // The progressive animation handler
-        private IEnumerator<float> _ProgressivelyShowScore(int score, System.Action onAnimationEnd)
+        private IEnumerator<float> _ProgressivelyShowScore(int score, global::System.Action onAnimationEnd)
         {
             int current = 0;
             float currentInterval = startInterval;

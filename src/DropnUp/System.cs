@@ -1,12 +1,9 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Disappoint.Hem;
-using Stores;
 using MEC;
 using System;
 using Fennevo;
-using Fennevo.Weathering;
 using Sirenix.OdinInspector;
 using CodeStage.AntiCheat.Detectors;
 using UnityEngine.SceneManagement;

@@ -1,7 +1,5 @@
 using UnityEngine;
 using Fennevo;
-using Fennevo.Currency;
-using Stores;
 using Sirenix.OdinInspector;
 
 namespace DropnUp

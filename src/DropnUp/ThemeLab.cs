@@ -1,5 +1,4 @@
 using UnityEngine;
-using Fennevo.WeatheringEditor;
 using Fennevo;
 using Sirenix.OdinInspector;
 

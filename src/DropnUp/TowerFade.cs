@@ -51,7 +51,7 @@ namespace DropnUp
         /// Every static entry point goes through here, so calls made before Instance is set or
         /// after its object is destroyed do nothing.
         /// </summary>
-        static void RunWithInstance(System.Action action)
+        static void RunWithInstance(global::System.Action action)
         {
             if (Instance && Instance.gameObject)
                 action();

@@ -12,7 +12,7 @@ namespace DropnUp
 {
     public class Tutorial : MonoBehaviour
     {
-        [System.Serializable]
+        [global::System.Serializable]
         public struct StepDetails
         {
             [Space(24)]

@@ -219,4 +219,16 @@ namespace Fennevo
 
         #endregion
     }
+
+    /// <summary>
+    /// The extension forms of Coloring, e.g. color.Hue().
+    /// </summary>
+    public static class ColoringExtensions
+    {
+        public static float Hue(this UnityEngine.Color color) => Coloring.Hue(color);
+
+        public static float Saturation(this UnityEngine.Color color) => Coloring.Saturation(color);
+
+        public static float Value(this UnityEngine.Color color) => Coloring.Value(color);
+    }
 }

@@ -78,4 +78,17 @@ namespace Fennevo
             return newValue <= max ? Mathf.Max(min, newValue) : Loop(value, change - max, min, max);
         }
     }
+
+    /// <summary>
+    /// The extension forms of Maths, e.g. 4f.IsBetween(3, 6). Kept apart so that the plain calls
+    /// through `using static Fennevo.Maths` still find Maths' own methods.
+    /// </summary>
+    public static class MathsExtensions
+    {
+        public static bool IsBetween(this float value, float min, float max) => Maths.IsBetween(value, min, max);
+
+        public static float SmoothStartCubic(this float value) => Maths.SmoothStartCubic(value);
+
+        public static float SmoothStopCubic(this float value) => Maths.SmoothStopCubic(value);
+    }
 }

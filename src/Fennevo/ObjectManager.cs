@@ -321,4 +321,15 @@ namespace Fennevo
             }
         }
     }
+
+    /// <summary>
+    /// The extension forms of ObjectManager, e.g. gameObject.SetY(2). Kept apart so that the plain
+    /// calls through `using static Fennevo.ObjectManager` still find ObjectManager's own methods.
+    /// </summary>
+    public static class ObjectManagerExtensions
+    {
+        public static void SetY(this GameObject obj, float y) => ObjectManager.SetY(obj, y);
+
+        public static void MoveY(this GameObject obj, float amount) => ObjectManager.MoveY(obj, amount);
+    }
 }

@@ -8,7 +8,6 @@
 using System.Collections.Generic;
 using MEC;
 using Sirenix.OdinInspector;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -64,6 +64,7 @@ namespace Fennevo.Audio
         public static AudioSource OnShareCompleted()     { return Play(Instance.sounds[9]); }
         public static AudioSource OnTutorialCompleted()  { return Play(Instance.sounds[10]); }
         public static AudioSource OnNearNextRank()       { return Play(Instance.sounds[11]); }
+        public static AudioSource OnBubbleClick()        { return Play(Instance.sounds[12]); }
 
         public static bool Enabled
         {

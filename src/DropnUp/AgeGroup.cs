@@ -1,0 +1,10 @@
+namespace DropnUp
+{
+	/// <summary>
+	/// The player's age bracket.
+	/// </summary>
+	public enum AgeGroup
+	{
+		Unknown
+	}
+}

@@ -1,0 +1,45 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+namespace Tests
+{
+	/// <summary>Starts the game through the host, in its own process, fed commands as a user types them.</summary>
+	public static class HostRun
+	{
+		public static string NewDataFolder()
+		{
+			var dir = Path.Combine(Path.GetTempPath(), "dropnup-test-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			return dir;
+		}
+
+		public static string Run(string data, params string[] commands) => RunWith(data, "", commands);
+
+		public static string RunWith(string data, string options, params string[] commands)
+		{
+			var host = typeof(Host.Program).Assembly.Location;
+			var info = new ProcessStartInfo("dotnet", $"\"{host}\" --data \"{data}\" {options}")
+			{
+				RedirectStandardInput = true,
+				RedirectStandardOutput = true,
+				RedirectStandardError = true,
+				UseShellExecute = false,
+			};
+			using var process = Process.Start(info);
+			var error = process.StandardError.ReadToEndAsync();
+			var output = process.StandardOutput.ReadToEndAsync();
+			foreach (var command in commands)
+			{
+				process.StandardInput.WriteLine(command);
+			}
+			process.StandardInput.Close();
+			if (!process.WaitForExit(300000))
+			{
+				process.Kill(true);
+				throw new TimeoutException("the host did not finish: " + output.Result);
+			}
+			return output.Result + error.Result;
+		}
+	}
+}
