@@ -85,6 +85,8 @@ namespace Host
 				case "drag": Drag(float.Parse(words[0]), float.Parse(words[1]), float.Parse(words[2]), float.Parse(words[3]), float.Parse(words[4])); break;
 				case "pause": PlayerLoop.SetPaused(true); Frame(); break;
 				case "resume": PlayerLoop.SetPaused(false); Frame(); break;
+				case "notify": Notify(words); break;
+				case "attribution": Attribution(rest); break;
 				case "screen": PrintScreen(); break;
 				case "quit": PlayerLoop.Quit(); break;
 				default: Console.WriteLine("Error: unknown command " + command); break;
@@ -113,6 +115,11 @@ namespace Host
 		static void Click(string name)
 		{
 			var target = ActiveObjects().LastOrDefault(o => o.name == name);
+			if (target == null && VoxelBusters.NativePlugins.UI.StandIn_Answer(name))
+			{
+				Frame();
+				return;
+			}
 			if (target == null)
 			{
 				Console.WriteLine("Error: no active object named " + name);
@@ -195,6 +202,35 @@ namespace Host
 			{
 				target.SendMessage("OnMouseUp", null, SendMessageOptions.DontRequireReceiver);
 			}
+			Frame();
+		}
+
+		/// <summary>The app is opened from a notification carrying KEY=VALUE data (Firebase Messaging's part).</summary>
+		static void Notify(string[] pairs)
+		{
+			var data = new Dictionary<string, string>();
+			foreach (var pair in pairs)
+			{
+				int equals = pair.IndexOf('=');
+				if (equals > 0)
+				{
+					data[pair.Substring(0, equals)] = pair.Substring(equals + 1);
+				}
+			}
+			Firebase.Messaging.FirebaseMessaging.StandIn_Open(data);
+			Frame();
+		}
+
+		/// <summary>The attribution SDK's native side sends its data to the analytics object by name.</summary>
+		static void Attribution(string json)
+		{
+			var analytics = UnityEngine.Object.FindObjectOfType<DropnUp.DropnUpAnalytics>();
+			if (analytics == null)
+			{
+				Console.WriteLine("Error: no object holds DropnUpAnalytics");
+				return;
+			}
+			analytics.gameObject.SendMessage("SyncAttribution", json);
 			Frame();
 		}
 

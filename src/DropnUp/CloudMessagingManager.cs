@@ -2,12 +2,17 @@ using UnityEngine;
 
 namespace DropnUp {
     /// <summary>
-    /// Adds nothing to its base class. Start is empty.
+    /// Hands the data of the cloud message that opened the app to OnLaunchWithNotification.
     /// </summary>
     [AddComponentMenu("Engagement/Cloud Messaging")]
     public sealed class CloudMessagingManager : PushNotificationsManager {
         void Start()
         {
+            Firebase.Messaging.FirebaseMessaging.MessageReceived += (sender, e) =>
+            {
+                if (e.Message.NotificationOpened)
+                    OnLaunchWithNotification(e.Message.Data);
+            };
         }
     }
 }

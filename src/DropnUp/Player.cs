@@ -40,10 +40,11 @@ namespace DropnUp {
         }
 
         /// <summary>
-        /// "new" hides the base OnEnable, so this calls it explicitly to keep the base behaviour.
+        /// "new" hides the base OnEnable, so this loads explicitly, through Player's own Load and
+        /// its post-load steps.
         /// </summary>
         protected new void OnEnable() {
-            base.OnEnable();
+            Load();
             EventManager.Instance.OnGameCompleted += OnGameCompleted;
             EventManager.Instance.OnAchievementCompleted += OnAchievementCompleted;
         }

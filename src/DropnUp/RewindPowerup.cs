@@ -390,7 +390,7 @@ namespace DropnUp
 
         private void OnGameResumed()
         {
-            Player.Instance.data.LastRewindReceivedTime.AddSeconds(Board.instance.timePaused);
+            Player.Instance.data.LastRewindReceivedTime = Player.Instance.data.LastRewindReceivedTime.AddSeconds(Board.instance.timePaused);
         }
 
         private void OnGameCompleted(int score, int lineReached, float gameDuration)

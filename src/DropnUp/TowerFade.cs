@@ -7,6 +7,11 @@ namespace DropnUp
         public static TowerFade Instance { get; private set; }
         float defaultY;
 
+        void Awake()
+        {
+            Instance = this;
+        }
+
         void Start()
         {
             defaultY = transform.localPosition.y;
