@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Text.Json.Nodes;
 
 namespace Tests
 {
@@ -12,6 +13,19 @@ namespace Tests
 			var dir = Path.Combine(Path.GetTempPath(), "dropnup-test-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(dir);
 			return dir;
+		}
+
+		/// <summary>A data folder of a player who has played before: the game's own save of a first start, with games played and the tutorial done.</summary>
+		public static string ReturningPlayer(int last = 17, int best = 42)
+		{
+			var data = NewDataFolder();
+			Run(data, "wait 1", "quit");
+			var file = Path.Combine(data, "Player.ins");
+			var player = JsonNode.Parse(File.ReadAllText(file));
+			player["score"] = new JsonObject { ["first"] = last, ["last"] = last, ["best"] = best, ["average"] = last, ["count"] = 2 };
+			player["hasCompletedTutorial"] = true;
+			File.WriteAllText(file, player.ToJsonString());
+			return data;
 		}
 
 		public static string Run(string data, params string[] commands) => RunWith(data, "", commands);

@@ -101,6 +101,10 @@ namespace DropnUp {
 			Initialize("Camera - After");
 			Instance = this;
 
+			// The Game scene's 3D viewer waits, disabled, for this screen: its fit reads Instance.
+			if (Board3DViewer.IsAvailable)
+				Board3DViewer.Instance.SetEnabled(true);
+
 			ObjectManager.DestroyLayer("GameplayFX");
 
 			if (Player.Instance.data.music){

@@ -69,7 +69,7 @@ namespace DropnUp {
 
         public ObscuredInt rewinds;
         public int totalRewindsUsed;
-        ObscuredString _lastRewindReceivedTime;
+        [SerializeField] ObscuredString _lastRewindReceivedTime;
 
         /// <summary>
         /// The time the player viewed a rewarded ad to receive a rewind.

@@ -50,6 +50,8 @@ namespace UnityEngine
 			CoreCoroutines.Run(true);
 			CoreLifetime.RunPendingDestroys();
 			CoreScenes.RunOperations(false);
+			// What the loaded scenes' Awake destroyed goes at the end of this frame too.
+			CoreLifetime.RunPendingDestroys();
 
 			if (s_QuitAsked)
 			{

@@ -13,6 +13,8 @@ namespace UnityEngine
 		public readonly string m_Name;
 		public readonly int m_Handle = s_NextHandle++;
 		public bool m_Loaded;
+		// Unloading was asked: no longer isLoaded (Unity's loadingState Unloading), its objects stay until then.
+		public bool m_Unloading;
 		// Its objects wake: set while it is built and while it is loaded.
 		public bool m_Live;
 
@@ -103,6 +105,7 @@ namespace UnityEngine
 				Debug.LogError("Scene to unload is invalid");
 				return null;
 			}
+			scene.m_Unloading = true;
 			var operation = new Operation { m_Async = new AsyncOperation(), m_Scene = scene, m_Load = false, m_Frame = CoreTime.FrameCount };
 			s_Operations.Add(operation);
 			return operation.m_Async;
@@ -237,7 +240,7 @@ namespace UnityEngine.SceneManagement
 		public string name => m_Data?.m_Name;
 
 		/// <summary>False while the scene is still loading.</summary>
-		public bool isLoaded => m_Data != null && m_Data.m_Loaded;
+		public bool isLoaded => m_Data != null && m_Data.m_Loaded && !m_Data.m_Unloading;
 
 		public bool IsValid() => m_Data != null;
 
@@ -278,14 +281,19 @@ namespace UnityEngine.SceneManagement
 		/// <summary>A loading or loaded scene of that name; an invalid scene if there is none.</summary>
 		public static Scene GetSceneByName(string name)
 		{
+			SceneData unloading = null;
 			foreach (SceneData scene in CoreScenes.Scenes)
 			{
-				if (scene.m_Name == name)
+				if (scene.m_Name == name && !scene.m_Unloading)
 				{
 					return new Scene(scene);
 				}
+				if (scene.m_Name == name)
+				{
+					unloading ??= scene;
+				}
 			}
-			return default;
+			return unloading != null ? new Scene(unloading) : default;
 		}
 
 		public static Scene GetActiveScene() => new Scene(CoreScenes.Active);
