@@ -47,17 +47,19 @@ namespace Host
 				PlayerLoop.BuildAsset(() => Tower("Tower 3", false, (1, 1, 3), (1, 5, 3), (2, 2, 2), (2, 5, 2), (3, 2, 2))),
 			};
 			// The tutorial's tower: line 1 open at column 3 (step 1 fills it with a single block),
-			// line 2 open at columns 2-3 (step 2 fills it with a double).
+			// line 2 open at columns 2-3 (step 2 fills it with a double), and a ledge on line 3 set
+			// in 0.7 of a column from the left edge: a single dropped at the launcher's leftmost
+			// stop has its centre past the ledge, so it tips off the board (step 3).
 			TutorialTower = PlayerLoop.BuildAsset(() => Tower("Tutorial Tower", true,
-				(1, 0, 3), (1, 4, 3), (1, 7, 1), (2, 0, 2), (2, 4, 3), (2, 7, 1)));
+				(1, 0, 3), (1, 4, 3), (1, 7, 1), (2, 0, 2), (2, 4, 3), (2, 7, 1), (3, 0.7f, 1)));
 		}
 
 		/// <summary>The x of a piece's centre that covers the given columns of the board.</summary>
-		public static float ColumnX(int column, int size) => -BoardWidth / 2 + column * LineHeight + (size * LineHeight - CellMargin) / 2;
+		public static float ColumnX(float column, int size) => -BoardWidth / 2 + column * LineHeight + (size * LineHeight - CellMargin) / 2;
 
 		public static float LineY(int line) => LandingY + (line - 1) * LineHeight;
 
-		static GameObject Tower(string name, bool isStatic, params (int line, int column, int size)[] pieces)
+		static GameObject Tower(string name, bool isStatic, params (int line, float column, int size)[] pieces)
 		{
 			var tower = new GameObject(name);
 			foreach (var (line, column, size) in pieces)

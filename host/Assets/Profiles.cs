@@ -99,6 +99,8 @@ namespace Host
 					var main = p.main;
 					main.loop = true;
 				});
+				// Left out where the particles' shader doesn't run (OpenGL ES 2).
+				go.Add<Fennevo.Graphics.LimitedDeviceTypeSupport>(l => l.unsupportedDevices = new[] { UnityEngine.Rendering.GraphicsDeviceType.OpenGLES2 });
 				return go;
 			});
 		}

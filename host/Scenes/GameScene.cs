@@ -94,11 +94,20 @@ namespace Host
 			});
 
 			// The intro's message template: its copies are placed beside it and faded in and out.
+			// Only the copies get the "Gameplay Message" tag (GameIntro sets it), as
+			// InGameMenu.ClearGameplayMessages destroys every active object with that tag.
 			var introTemplate = Make.Text(ui.gameObject, "Intro Message Template");
-			introTemplate.tag = "Gameplay Message";
 			root.Child<GameIntro>("Game Intro", g => g.messageTemplate = introTemplate);
 
 			root.Child<ThemeInGameUpdater>("Theme In-Game Updater");
+			// The theme lab, a development tool switched on in the inspector: it drifts the sky at
+			// its speed and applies a trial material to the board's pieces.
+			root.Child<ThemeLab>("Theme Lab", t =>
+			{
+				t.pieces = board;
+				t.material = Make.Material("Theme Lab");
+				t.enabled = false;
+			});
 
 			var fade = Make.Object("Tower Fade", board);
 			fade.transform.localPosition = new Vector3(0, ground.transform.localPosition.y - 1, -0.5f);
@@ -112,7 +121,13 @@ namespace Host
 
 			// The game-over views: the 3D viewer (a TouchOrbit, disabled until the game-over
 			// screen) and the square screenshot's frame, inactive until Share opens it.
-			var responsive = ui.gameObject.Add<Fennevo.Responsive.ResponsiveCanvas>(r => r.targetCanvas = ui.GetComponent<CanvasScaler>());
+			// The match leans from the height to the width on a narrow screen, as the System canvas's.
+			ui.GetComponent<CanvasScaler>().matchWidthOrHeight = 1f;
+			var responsive = ui.gameObject.Add<Fennevo.Responsive.ResponsiveCanvas>(r =>
+			{
+				r.targetCanvas = ui.GetComponent<CanvasScaler>();
+				r.responsiveModeAdjustFactor = -5f;
+			});
 			root.Child<Board3DViewer>("Board 3D Viewer", v =>
 			{
 				v.responsiveCanvas = responsive;
@@ -152,6 +167,9 @@ namespace Host
 				r.audioSource = rainAudio;
 				r.lightningStrikes = lightning;
 			});
+			// The rain covers the main camera's view.
+			rain.transform.position = new Vector3(0, 0, 10);
+			rain.Add<Fullscreen>(f => f.TargetCamera = DropnUp.System.MainCamera);
 			var stars = Make.Object("Falling Stars", sky);
 			stars.Add<ParticleSystem>(p => { var main = p.main; main.playOnAwake = false; });
 			stars.Add<FallingStars>();
@@ -216,6 +234,8 @@ namespace Host
 		static void PieceRotator(GameObject parent)
 		{
 			var go = Make.UI("Piece Rotator", parent);
+			// At the bottom of the screen: lifted above the banner while one shows.
+			go.Add<AboveBannerAd>(a => { a.isUIElement = true; a.useLocalPosition = true; });
 			// The group that Hide turns off is a child, so the rotator itself stays subscribed.
 			var group = Make.Group(go, "Rotator");
 			var transitionable = Make.Group(group.gameObject, "Rotator Transition");
@@ -235,6 +255,7 @@ namespace Host
 		static void RewindPowerup(GameObject parent, RewindRefillUI refill)
 		{
 			var go = Make.UI("Rewind Powerup", parent);
+			go.Add<AboveBannerAd>(a => { a.isUIElement = true; a.useLocalPosition = true; });
 			var group = go.Add<CanvasGroup>();
 			var transitionable = Make.Group(go, "Rewind Transition");
 			var button = Make.Button(transitionable.gameObject, "Rewind");
@@ -299,11 +320,11 @@ namespace Host
 						hint = "Tutorial/1/Message 2", hintPosition = new Vector3(0, 200, 0),
 						dropZonePosition = new Vector3(Assets.ColumnX(2, 2), Assets.LineY(2), 0.5f), dropZoneScale = new Vector3(2 * Assets.LineHeight - Assets.CellMargin, Assets.CellSize, Assets.CellSize),
 						enableTip = true, tipTitle = "Title/Tip", tipDescription = "Tip/Perfect Line" },
-					// 3: a block dropped off the left edge falls and costs a life.
+					// 3: a block dropped at the far left tips off the tutorial tower's ledge, falls and costs a life.
 					new DropnUp.Tutorial.StepDetails { pieceSize = 1, landingLine = 1, launcherStartDirection = -1, slowMotionDuration = 1.5f,
 						completionMessage = "Message/Careful", completionMessageBlinks = 1, playCompletionSound = false,
 						hint = "Message/Hit Here", hintAlignment = TextAlignment.Left, hintPosition = new Vector3(-300, 200, 0),
-						dropZonePosition = new Vector3(-Assets.BoardWidth / 2 - 1, Assets.LineY(1), 0.5f), dropZoneScale = line,
+						dropZonePosition = new Vector3(Assets.ColumnX(0, 1), Assets.LineY(4), 0.5f), dropZoneScale = line,
 						enableTip = true, tipTitle = "Title/Careful", tipDescription = "Tip/Life Lost" },
 					// 4: a triple landed anywhere above line 1.
 					new DropnUp.Tutorial.StepDetails { pieceSize = 3, landingLine = 3, slowMotionDuration = 1.5f,
@@ -361,6 +382,8 @@ namespace Host
 
 			// Hearts: the template is copied once per life, beside it.
 			var heartsGroup = Make.UI("Hearts", canvas);
+			// On a narrow screen the hearts move down, 2 units for each 0.01 of the responsive match below 1.
+			heartsGroup.Add<Fennevo.Responsive.ResponsivePosition>(p => p.adjustmentRatio = new Vector3(0, -2, 0));
 			var heart = Make.UI("Heart", heartsGroup).Add<Image>();
 			heart.gameObject.Add<Animator>();
 
@@ -372,6 +395,8 @@ namespace Host
 			highscore.gameObject.SetActive(false);
 
 			RanksUI(canvas.gameObject);
+			// The development timer: how long the round has run, in game time.
+			Make.Text(canvas.gameObject, "Game Timer", "0:00").gameObject.Add<TimerText>();
 
 			var menu = root.Add<DropnUp.InGameMenu>(m =>
 			{
@@ -402,6 +427,9 @@ namespace Host
 			parent.Child<RanksUI>("Ranks UI", r =>
 			{
 				r.spotlights = Make.UI("Rank Spotlights", parent, false);
+				r.spotlights.Add<Image>();
+				// The spotlights fade in each time they are switched on.
+				r.spotlights.Add<Fennevo.InAnimatorElement>(e => e.type = Fennevo.AnimationType.FadeIn);
 				r.simpleScoreUI = simple;
 				r.ranksUI = ranks;
 				r.progress = Make.Text(ranks.gameObject, "Score", "0");

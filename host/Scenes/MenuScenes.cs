@@ -60,26 +60,30 @@ namespace Host
 			ClickListener(corner, cornerButton.PerformClick);
 
 			// The 3D buttons, reached by OnMouseDown/Up on their colliders.
-			var play = MenuObject(root, "Play", new Vector3(0, -2.5f, 0), Vector3.one);
+			var play = MenuObject(root, "Play", new Vector3(0, 3.5f, -1), Vector3.one);
+			// Coloured by the sky's ambient unless PlayButton.matchGamePiece gives it the piece's material.
+			play.Add<MinimalistColoring>(m => m.ambientColoring = true);
 			play.Add<PlayButton>();
 			var social = Make.Object("Social Buttons", root);
-			MenuObject(social, "Leaderboards", new Vector3(-2.5f, -5f, 0), Vector3.one * 0.8f).Add<LeaderboardsButton>();
-			MenuObject(social, "Achievements", new Vector3(2.5f, -5f, 0), Vector3.one * 0.8f).Add<AchievementsButton>();
-			var restore = MenuObject(root, "Restore Purchases", new Vector3(-2.5f, 6.5f, 0), Vector3.one * 0.6f);
+			// The lowest buttons: lifted by the banner's height while one shows.
+			social.Add<AboveBannerAd>(a => a.useFixedOffset = false);
+			MenuObject(social, "Leaderboards", new Vector3(-2.5f, 1.5f, -1), Vector3.one * 0.8f).Add<LeaderboardsButton>();
+			MenuObject(social, "Achievements", new Vector3(2.5f, 1.5f, -1), Vector3.one * 0.8f).Add<AchievementsButton>();
+			var restore = MenuObject(root, "Restore Purchases", new Vector3(-3f, 13.5f, -1), Vector3.one * 0.6f);
 			MenuSprite(restore, "Restore Purchases Icon");
 			restore.Add<RestorePurchasesButton>(r =>
 			{
 				r.musicToggle = music.transform.GetChild(0).GetComponent<Image>();
 				r.restorePurchasesSprite = Make.Sprite("Restore Purchases");
 			});
-			MenuObject(root, "Rate", new Vector3(2.5f, 6.5f, 0), Vector3.one * 0.6f).Add<RateAppButton>();
+			MenuObject(root, "Rate", new Vector3(3f, 13.5f, -1), Vector3.one * 0.6f).Add<RateAppButton>();
 
 			var selector = PieceCarousel(root, menu);
 
 			menu.canvas = new[] { canvas };
 			menu.fadeInOutCanvas = fade;
 			menu.fadeInOutObjects.Add(play.GetComponent<MeshRenderer>());
-			menu.buttons.Add(background);
+			// Background stays out of menu.buttons: System hides this menu once on load, which would disable it for good.
 			menu.toggles.Add(music);
 			menu.toggles.Add(sound);
 			// The first-run tip shows where the social buttons sit.
@@ -100,6 +104,7 @@ namespace Host
 		static PieceSelector PieceCarousel(GameObject root, DropnUp.MainMenu menu)
 		{
 			var canvas = Make.UI("Piece Selector Canvas", root).Add<Canvas>(c => c.renderMode = RenderMode.WorldSpace);
+			canvas.transform.localPosition = new Vector3(0, 7, -1);
 			canvas.transform.localScale = Vector3.one * CarouselScale;
 			var go = Make.UI("Piece Selector", canvas);
 			var touchArea = go.Add<BoxCollider>();
@@ -212,15 +217,19 @@ namespace Host
 
 			// New Game is a 3D button clicked through its OnClickListener; Main Menu a UI button.
 			var buttons = Make.Object("Buttons", root);
-			var newGame = MenuObject(buttons, "New Game", new Vector3(0, -2.5f, 0), Vector3.one);
+			buttons.Add<AboveBannerAd>(a => a.useFixedOffset = false);
+			var newGame = MenuObject(buttons, "New Game", new Vector3(0, 3.5f, -1), Vector3.one);
 			ClickListener(newGame, menu.StartNewGame);
+			// Its invitation animation plays only when the last score stays below the best.
+			newGame.Add<Animator>();
+			newGame.Add<NewGame>();
 			var newGameIcon = Make.Object("New Game Icon", newGame);
 			MenuSprite(newGameIcon, "New Game Sprite");
 			var mainMenu = Make.Button(canvas.gameObject, "Main Menu", menu.GoToMainMenu);
 
 			// The corner button (Share, or Remove Ads after an interstitial) and the share button it shows beside it.
 			var screenshot = FindInScene<ScreenshotUI>("Game");
-			var share = MenuObject(canvas.gameObject, "Share", new Vector3(-3f, 7f, 0), Vector3.one * 0.6f);
+			var share = MenuObject(canvas.gameObject, "Share", new Vector3(-3f, 13.5f, -1), Vector3.one * 0.6f);
 			var shareButton = share.Add<ShareButton>(s =>
 			{
 				s.successSound = SFX.Global.Success;
@@ -229,7 +238,7 @@ namespace Host
 				s.screenshotUI = screenshot;
 			});
 			ClickListener(share, shareButton.Share);
-			var corner = MenuObject(canvas.gameObject, "Corner", new Vector3(3f, 7f, 0), Vector3.one * 0.6f);
+			var corner = MenuObject(canvas.gameObject, "Corner", new Vector3(3f, 13.5f, -1), Vector3.one * 0.6f);
 			var cornerButton = corner.Add<GameOverCornerButton>(c =>
 			{
 				c.successSound = SFX.Global.Success;

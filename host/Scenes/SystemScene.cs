@@ -72,7 +72,14 @@ namespace Host
 			var canvas = Make.Canvas(Make.Object("UI", managers), "System Canvas", uiCamera);
 			canvas.gameObject.layer = ui;
 			var scaler = canvas.GetComponent<CanvasScaler>();
-			var responsiveCanvas = canvas.gameObject.Add<ResponsiveCanvas>(r => r.targetCanvas = scaler);
+			// The match is 1 (height) at the reference ratio and leans to the width on a narrower
+			// screen: 0.5 on a 1125x2436 one (Board's example), 0.95 just below the reference.
+			scaler.matchWidthOrHeight = 1f;
+			var responsiveCanvas = canvas.gameObject.Add<ResponsiveCanvas>(r =>
+			{
+				r.targetCanvas = scaler;
+				r.responsiveModeAdjustFactor = -5f;
+			});
 			canvas.gameObject.Add<ResponsiveManager>(r =>
 			{
 				r.responsiveCanvas = responsiveCanvas;
@@ -113,6 +120,8 @@ namespace Host
 			debug.Add<DevelopmentMessage>(d => d.ui = developmentMessage);
 			var systemUI = debug.Add<SystemUI>();
 			Make.Button(debug, "Stars", systemUI.ToggleStars);
+			var soundLevel = Make.Text(debug, "Sound Level");
+			debug.Add<SoundAnalyzer>(a => a.view = soundLevel);
 
 			// The sky: DynamicGradient starts before Theme, whose Start applies the background to it.
 			RenderSettings.skybox = Make.Material("Sky");
@@ -149,7 +158,8 @@ namespace Host
 				a.bannerPosition = GoogleMobileAds.Api.AdPosition.Bottom;
 				a.InterstitialMoment = AdMoment.GameOverEnter;
 			});
-			var iap = services.Child<IAPManager>("IAP", i => i.products.premium = "premium");
+			// The premium product: the corner buttons' removeAdsProductID.
+			var iap = services.Child<IAPManager>("IAP", i => i.products.premium = "com.fennevo.dropnup.premium");
 			// The codeless store listener's inspector events.
 			CodelessIAPStoreListener.Instance.onPurchaseComplete += iap.OnPurchaseCompleted;
 			CodelessIAPStoreListener.Instance.onPurchaseFailed += iap.OnPurchaseFailed;
@@ -170,6 +180,19 @@ namespace Host
 				t.title = tipTitle;
 				t.description = tipDescription;
 				t.background = tipBackground;
+			});
+			// The panel keeps within 85% of the screen's width, and its description fits inside it.
+			var tipRect = (RectTransform)tip.transform;
+			tipRect.sizeDelta = new Vector2(1000, 400);
+			tip.gameObject.Add<MaxScreenWidth>(m =>
+			{
+				m.rectTransform = tipRect;
+				m.canvas = canvas;
+			});
+			tipDescription.gameObject.Add<FitWidth>(f =>
+			{
+				f.elementToFit = tipRect;
+				f.padding = 40;
 			});
 
 			// The achievement unlocked popup, shown by AchievementsManager.

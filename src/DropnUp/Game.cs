@@ -36,12 +36,16 @@ namespace DropnUp {
 		}
 
 		public void StartGame(){
-			// CancelWith ties the coroutine to this GameObject, so unloading the Game scene
-			// partway through stops it.
-			Timing.RunCoroutine(_StartGame().CancelWith(gameObject));
+			StartGame(null);
 		}
 
-		IEnumerator<float> _StartGame(){
+		public void StartGame(Action onGameStarted){
+			// CancelWith ties the coroutine to this GameObject, so unloading the Game scene
+			// partway through stops it.
+			Timing.RunCoroutine(_StartGame(onGameStarted).CancelWith(gameObject));
+		}
+
+		IEnumerator<float> _StartGame(Action onGameStarted){
 			CameraManager.Instance.ResetCamera(false);
 
 			// cancel any sound in the queue
@@ -53,6 +57,10 @@ namespace DropnUp {
 			Board.instance.ground.SetActive(true);
 			EventManager.Trigger_OnGameStarted();
 			started = true;
+
+			// invoke callback
+			if (onGameStarted!=null)
+				onGameStarted();
 		}
 
 
@@ -85,12 +93,8 @@ namespace DropnUp {
 
 				GameIntro.Instance.messages = messages;
 
-				// start the game
-				Instance.StartGame();
-
-				// invoke callback
-				if (onGameStarted!=null)
-					onGameStarted();
+				// start the game, then invoke callback
+				Instance.StartGame(onGameStarted);
 			};
 
 			// Instance used in the callback belongs to the Game object of the newly loaded scene,

@@ -1,4 +1,4 @@
-// Stand-in for GoogleMobileAds.Api (ads): banners, interstitials and rewarded videos that load on a later frame and, when shown, open and close.
+// Stand-in for GoogleMobileAds.Api (ads): banners, interstitials and rewarded videos that load on a later frame (a non-personalised request says npa=1) and, when shown, open and close.
 using System;
 using MEC;
 
@@ -10,8 +10,9 @@ namespace GoogleMobileAds.Api
 	/// </summary>
 	internal static class AdLoad
 	{
-		internal static void Request(string kind, Func<bool> isDestroyed, Action onLoaded, Action<AdFailedToLoadEventArgs> onFailed)
+		internal static void Request(string kind, AdRequest request, Func<bool> isDestroyed, Action onLoaded, Action<AdFailedToLoadEventArgs> onFailed)
 		{
+			string npa = request.Extras.TryGetValue("npa", out string value) ? " npa=" + value : "";
 			Timing.CallDelayed(0f, () =>
 			{
 				if (isDestroyed())
@@ -25,7 +26,7 @@ namespace GoogleMobileAds.Api
 				}
 				else
 				{
-					Console.WriteLine($"[Ads] {kind} loaded");
+					Console.WriteLine($"[Ads] {kind} loaded{npa}");
 					onLoaded();
 				}
 			});
@@ -46,7 +47,7 @@ namespace GoogleMobileAds.Api
 
 		public void LoadAd(AdRequest request)
 		{
-			AdLoad.Request("banner", () => destroyed,
+			AdLoad.Request("banner", request, () => destroyed,
 				() => OnAdLoaded?.Invoke(this, EventArgs.Empty),
 				args => OnAdFailedToLoad?.Invoke(this, args));
 		}
@@ -86,7 +87,7 @@ namespace GoogleMobileAds.Api
 
 		public void LoadAd(AdRequest request)
 		{
-			AdLoad.Request("interstitial", () => false,
+			AdLoad.Request("interstitial", request, () => false,
 				() =>
 				{
 					loaded = true;
@@ -141,7 +142,7 @@ namespace GoogleMobileAds.Api
 
 		public void LoadAd(AdRequest request, string adUnitId)
 		{
-			AdLoad.Request("rewarded", () => false,
+			AdLoad.Request("rewarded", request, () => false,
 				() => loaded = true,
 				args =>
 				{

@@ -1,4 +1,4 @@
-// Stand-in for the GoogleMobileAds mediation adapters (AppLovin, IronSource, AdColony, UnityAds): the consent calls the game makes, with no network behind them.
+// Stand-in for the GoogleMobileAds mediation adapters (AppLovin, IronSource, AdColony, UnityAds): the consent calls the game makes, with no network behind them; the Unity Ads consent is printed.
 namespace GoogleMobileAds.Api.Mediation
 {
 	public abstract class MediationExtras
@@ -50,6 +50,7 @@ namespace GoogleMobileAds.Api.Mediation.UnityAds
 	{
 		public static void SetGDPRConsentMetaData(bool consent)
 		{
+			System.Console.WriteLine($"[Ads] consent {consent}");
 		}
 	}
 }

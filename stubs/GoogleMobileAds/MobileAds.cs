@@ -31,8 +31,13 @@ namespace GoogleMobileAds.Api
 		{
 		}
 
+		/// <summary>The request's extras (such as "npa", non-personalised ads).</summary>
+		public Dictionary<string, string> Extras { get; private set; } = new Dictionary<string, string>();
+
 		public class Builder
 		{
+			private readonly AdRequest request = new AdRequest();
+
 			public Builder AddTestDevice(string deviceId)
 			{
 				return this;
@@ -40,6 +45,7 @@ namespace GoogleMobileAds.Api
 
 			public Builder AddExtra(string key, string value)
 			{
+				request.Extras[key] = value;
 				return this;
 			}
 
@@ -50,7 +56,7 @@ namespace GoogleMobileAds.Api
 
 			public AdRequest Build()
 			{
-				return new AdRequest();
+				return request;
 			}
 		}
 	}

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.AudioSource, AudioClip, AudioListener, AudioSettings and UnityEngine.Audio.AudioMixerGroup: sources keep their settings and play for the clip's length in time; nothing is heard.
+// Stand-in for UnityEngine.AudioSource, AudioClip, AudioListener, AudioSettings and UnityEngine.Audio.AudioMixerGroup: sources keep their settings and play for the clip's length in time; nothing is heard, and the listener's output is the level of what plays.
 using UnityEngine.Audio;
 
 namespace UnityEngine
@@ -143,10 +143,18 @@ namespace UnityEngine
 
 	public sealed class AudioListener : Behaviour
 	{
-		/// <summary>Nothing is heard, so the output is silence.</summary>
+		/// <summary>Nothing is heard: the output is a steady level, the sum of the volumes of the enabled sources that play unmuted.</summary>
 		public static void GetOutputData(float[] samples, int channel)
 		{
-			global::System.Array.Clear(samples, 0, samples.Length);
+			float level = 0f;
+			foreach (var source in FindObjectsOfType<AudioSource>())
+			{
+				if (source.enabled && !source.mute && source.isPlaying)
+				{
+					level += source.volume;
+				}
+			}
+			global::System.Array.Fill(samples, level);
 		}
 
 		public static void GetSpectrumData(float[] samples, int channel, FFTWindow window)
