@@ -59,6 +59,32 @@ namespace Tests
 			return gameObject.GetComponent<T>() ?? gameObject.AddComponent<T>();
 		}
 
+		/// <summary>A component on an inactive object: it never wakes, so none of its messages run.</summary>
+		public T Sleeping<T>(string name = null) where T : Component
+		{
+			var gameObject = new GameObject(name ?? typeof(T).Name);
+			gameObject.SetActive(false);
+			made.Add(gameObject);
+			return gameObject.AddComponent<T>();
+		}
+
+		/// <summary>What the game and the stand-ins print while <paramref name="action"/> runs.</summary>
+		public static string Printed(Action action)
+		{
+			var output = new StringWriter();
+			var console = Console.Out;
+			Console.SetOut(output);
+			try
+			{
+				action();
+			}
+			finally
+			{
+				Console.SetOut(console);
+			}
+			return output.ToString();
+		}
+
 		public void Frames(float seconds, int fps = 60) => PlayerLoop.Run(seconds, fps);
 
 		public void Dispose()
@@ -71,6 +97,7 @@ namespace Tests
 				}
 			}
 			Time.timeScale = 1;
+			Screen.SetResolution(1080, 1920, true);
 			try
 			{
 				Directory.Delete(Data, true);

@@ -66,6 +66,34 @@ namespace Host
 			var ui = Make.Canvas(root, "UI");
 			var controls = Make.Canvas(root, "Controls");
 
+			// The tip panel: hidden by its animator until a tip shows. It belongs to the game (it reads
+			// the board and turns itself off when a game completes), so each game gets a fresh one,
+			// and it wakes after UpdateManager has mended an old save's tips list.
+			var tip = ui.gameObject.Child<Animator>("Game Tip");
+			var tipBackground = Make.UI("Tip Background", tip, false);
+			tipBackground.Add<Image>();
+			var tipTitle = Make.Text(tip.gameObject, "Tip Title");
+			var tipDescription = Make.Text(tip.gameObject, "Tip Description");
+			tip.gameObject.Add<GameTip>(t =>
+			{
+				t.title = tipTitle;
+				t.description = tipDescription;
+				t.background = tipBackground;
+			});
+			// The panel keeps within 85% of the screen's width, and its description fits inside it.
+			var tipRect = (RectTransform)tip.transform;
+			tipRect.sizeDelta = new Vector2(1000, 400);
+			tip.gameObject.Add<Fennevo.MaxScreenWidth>(m =>
+			{
+				m.rectTransform = tipRect;
+				m.canvas = ui;
+			});
+			tipDescription.gameObject.Add<Fennevo.FitWidth>(f =>
+			{
+				f.elementToFit = tipRect;
+				f.padding = 40;
+			});
+
 			var extraLife = ExtraLifeUI(ui.gameObject);
 			var refill = RewindRefillUI(ui.gameObject);
 

@@ -151,6 +151,8 @@ namespace Host
 				});
 			}
 			selector.items = items;
+			// The touch area is raycast only by the carousel itself, not by clicks (set last: children copy the layer).
+			go.layer = LayerMask.NameToLayer("Ignore Raycast");
 			return selector;
 		}
 

@@ -169,32 +169,6 @@ namespace Host
 			services.Child<CloudMessagingManager>("Cloud Messaging");
 			services.Child<LocalNotificationsManager>("Local Notifications");
 
-			// The tip panel: hidden by its animator until a tip shows.
-			var tip = canvas.gameObject.Child<Animator>("Game Tip");
-			var tipBackground = Make.UI("Tip Background", tip, false);
-			tipBackground.Add<Image>();
-			var tipTitle = Make.Text(tip.gameObject, "Tip Title");
-			var tipDescription = Make.Text(tip.gameObject, "Tip Description");
-			tip.gameObject.Add<GameTip>(t =>
-			{
-				t.title = tipTitle;
-				t.description = tipDescription;
-				t.background = tipBackground;
-			});
-			// The panel keeps within 85% of the screen's width, and its description fits inside it.
-			var tipRect = (RectTransform)tip.transform;
-			tipRect.sizeDelta = new Vector2(1000, 400);
-			tip.gameObject.Add<MaxScreenWidth>(m =>
-			{
-				m.rectTransform = tipRect;
-				m.canvas = canvas;
-			});
-			tipDescription.gameObject.Add<FitWidth>(f =>
-			{
-				f.elementToFit = tipRect;
-				f.padding = 40;
-			});
-
 			// The achievement unlocked popup, shown by AchievementsManager.
 			var unlocked = Make.UI("Achievement Unlocked", canvas, false);
 			Make.Text(unlocked, "Achievement Unlocked Label", I2.Loc.LocalizationManager.GetTranslation("Unlocked"));

@@ -16,11 +16,13 @@ namespace DropnUp {
         /// 
         /// Will notify when progress is completed to trigger <see cref="EventManager.OnAchievementCompleted"/>.
         /// </summary>
+        [field: SerializeField]
         public int progress { get; private set; }
 
         /// <summary>
         /// The highest progress achieved.
         /// </summary>
+        [field: SerializeField]
         public int highest { get; private set; }
 
         /// <summary>
@@ -56,6 +58,7 @@ namespace DropnUp {
         /// <summary>
         /// The scale factor to multiply the displayed stats by. Useful for stats that are displayed differently from their representation in the data.
         /// </summary>
+        [SerializeField]
         private float displayScale;
 
         /// <summary>

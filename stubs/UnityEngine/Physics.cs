@@ -65,7 +65,7 @@ namespace UnityEngine
 				collider.Internal_Refresh();
 		}
 
-		/// <summary>Casts an endless ray against the bounds of every live collider; the nearest hit wins.</summary>
+		/// <summary>Casts an endless ray against the bounds of every live collider but those on "Ignore Raycast" (Unity's default layers); the nearest hit wins.</summary>
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo)
 		{
 			hitInfo = new RaycastHit();
@@ -73,7 +73,7 @@ namespace UnityEngine
 			foreach (Collider collider in s_Colliders)
 			{
 				float distance;
-				if (collider.Internal_RaycastBounds(ray, nearest, out distance))
+				if (collider.gameObject.layer != 2 && collider.Internal_RaycastBounds(ray, nearest, out distance))
 				{
 					nearest = distance;
 					hitInfo.m_Collider = collider;
