@@ -117,6 +117,42 @@ namespace Tests
 			Assert.True(games[2].Split("[Analytics] life_lost").Length - 1 > 3, "a life is lost after the free one");
 			Assert.Contains("Game Over Title: Game over", games[2]);
 		}
+
+		[Fact]
+		public void BeatingTheBestShowsTheHighscoreMessageAndAtTheTargetAnAdGivesTheLastLifeBack()
+		{
+			// The game's own settings: the message needs a score of at least 30, and so does the
+			// prompt (the extra-life target). This seed and rhythm build a tower past 30 points.
+			var data = HostRun.ReturningPlayer(17, 29);
+			var commands = new List<string> { "wait 3", "click Play", "wait 4" };
+			commands.AddRange(Drops(20, "0.8"));
+			commands.AddRange(new[] { "wait 0.5", "screen", "click Fast Forward", "wait 0.1", "screen", "click Watch Ad", "wait 1", "screen", "wait 2" });
+			commands.AddRange(Enumerable.Repeat(new[] { "press Release", "wait 1.5" }, 5).SelectMany(c => c));
+			commands.Add("quit");
+			var output = HostRun.RunWith(data, "--seed 4", commands.ToArray());
+			var screens = Screens(output);
+			var drops = screens.Take(20).ToList();
+
+			// Passing the best of 29 shows the message; well below it, none.
+			Assert.Contains(drops, s => s.Contains("Highscore Message: New highscore"));
+			Assert.DoesNotContain(drops, s => s.Contains("\nScore: ") && Score(s) < 25 && s.Contains("Highscore Message"));
+
+			// The last life falls at 30 or more: the prompt counts down, Fast Forward skips a second.
+			var lost = Regex.Matches(output, @"\[Analytics\] life_lost .* score=(\d+)");
+			Assert.True(int.Parse(lost[2].Groups[1].Value) >= 30, "the third life is lost at the target");
+			Assert.Contains("Extra Life Highscore Title: New highscore", screens[20]);
+			int Timer(string screen) => int.Parse(Regex.Match(screen, @"\nTimer: (\d+)\n").Groups[1].Value);
+			Assert.True(Timer(screens[21]) <= Timer(screens[20]) - 1, "fast forward skips a second");
+
+			// The ad watched gives the life back: the game goes on, scores and ends only at the next fall.
+			Assert.Contains("[Ads] rewarded granted", output);
+			Assert.Contains("[Analytics] earn_extra_life", output);
+			Assert.Contains("Extra Life Received Title: Extra life received", screens[22]);
+			Assert.DoesNotContain("Game Over Menu", screens[22]);
+			Assert.Equal(4, lost.Count);
+			Assert.True(int.Parse(lost[3].Groups[1].Value) > int.Parse(lost[2].Groups[1].Value), "pieces score after the extra life");
+			Assert.Matches(@"\[Analytics\] level_end .*extra_lives=1", output);
+		}
 	}
 }
 
