@@ -30,7 +30,18 @@ namespace Tests
 
 		public static string Run(string data, params string[] commands) => RunWith(data, "", commands);
 
-		public static string RunWith(string data, string options, params string[] commands)
+		/// <summary>The host in a time zone (TZ) where the local hour is <paramref name="hour"/>; the tests' own process keeps its zone.</summary>
+		public static string RunAtHour(int hour, string data, params string[] commands)
+		{
+			// Etc/GMT-N is N hours east of UTC.
+			int offset = ((hour - DateTime.UtcNow.Hour) % 24 + 24) % 24;
+			offset = offset > 12 ? offset - 24 : offset;
+			return RunWith(data, "", offset == 0 ? "UTC" : $"Etc/GMT{(offset > 0 ? "-" : "+")}{Math.Abs(offset)}", commands);
+		}
+
+		public static string RunWith(string data, string options, params string[] commands) => RunWith(data, options, null, commands);
+
+		static string RunWith(string data, string options, string zone, string[] commands)
 		{
 			var host = typeof(Host.Program).Assembly.Location;
 			var info = new ProcessStartInfo("dotnet", $"\"{host}\" --data \"{data}\" {options}")
@@ -40,6 +51,10 @@ namespace Tests
 				RedirectStandardError = true,
 				UseShellExecute = false,
 			};
+			if (zone != null)
+			{
+				info.Environment["TZ"] = zone;
+			}
 			using var process = Process.Start(info);
 			var error = process.StandardError.ReadToEndAsync();
 			var output = process.StandardOutput.ReadToEndAsync();

@@ -26,7 +26,7 @@ namespace Tests
 		[InlineData(23, "Night")]
 		public void TheBackgroundFollowsTheLocalHour(int hour, string background)
 		{
-			var output = RunAtHour(hour, HostRun.ReturningPlayer(), PlayARound.Append("quit").ToArray());
+			var output = HostRun.RunAtHour(hour, HostRun.ReturningPlayer(), PlayARound.Append("quit").ToArray());
 			Assert.Contains($"hour={hour} ", output);
 			Assert.Contains($"[Analytics] level_end success=1 theme=Standard ambient={background} ", output);
 		}
@@ -94,36 +94,6 @@ namespace Tests
 		{
 			return Regex.Matches(output, @"Sound Level: (\S+) dB")
 				.Select(m => float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture)).ToArray();
-		}
-
-		/// <summary>Runs the host as HostRun does, in a time zone where the local hour is <paramref name="hour"/>.</summary>
-		static string RunAtHour(int hour, string data, params string[] commands)
-		{
-			// Etc/GMT-N is N hours east of UTC.
-			int offset = ((hour - DateTime.UtcNow.Hour) % 24 + 24) % 24;
-			offset = offset > 12 ? offset - 24 : offset;
-			var info = new ProcessStartInfo("dotnet", $"\"{typeof(Host.Program).Assembly.Location}\" --data \"{data}\"")
-			{
-				RedirectStandardInput = true,
-				RedirectStandardOutput = true,
-				RedirectStandardError = true,
-				UseShellExecute = false,
-			};
-			info.Environment["TZ"] = offset == 0 ? "UTC" : $"Etc/GMT{(offset > 0 ? "-" : "+")}{Math.Abs(offset)}";
-			using var process = Process.Start(info);
-			var error = process.StandardError.ReadToEndAsync();
-			var output = process.StandardOutput.ReadToEndAsync();
-			foreach (var command in commands)
-			{
-				process.StandardInput.WriteLine(command);
-			}
-			process.StandardInput.Close();
-			if (!process.WaitForExit(300000))
-			{
-				process.Kill(true);
-				throw new TimeoutException("the host did not finish: " + output.Result);
-			}
-			return output.Result + error.Result;
 		}
 	}
 

@@ -83,30 +83,10 @@ namespace Tests
 			var next = new Dictionary<int, string> { [9] = "Day", [16] = "Night", [23] = "Morning" };
 			foreach (var (hour, expected) in next)
 			{
-				int offset = ((hour - DateTime.UtcNow.Hour) % 24 + 24) % 24;
-				if (offset > 12) offset -= 24;
 				var data = HostRun.ReturningPlayer();
-				RunInZone(data, offset >= 0 ? $"Etc/GMT-{offset}" : $"Etc/GMT+{-offset}", "wait 3", "click Background", "wait 1", "quit");
+				HostRun.RunAtHour(hour, data, "wait 3", "click Background", "wait 1", "quit");
 				Assert.Equal(expected, (string)Save(data)["selectedBackground"]);
 			}
-		}
-
-		/// <summary>The host in a time zone of its own (TZ), as HostRun starts it.</summary>
-		static void RunInZone(string data, string zone, params string[] commands)
-		{
-			var info = new ProcessStartInfo("dotnet", $"\"{typeof(Host.Program).Assembly.Location}\" --data \"{data}\"")
-			{
-				RedirectStandardInput = true,
-				RedirectStandardOutput = true,
-				UseShellExecute = false,
-			};
-			info.Environment["TZ"] = zone;
-			using var process = Process.Start(info);
-			var output = process.StandardOutput.ReadToEndAsync();
-			process.StandardInput.Write(string.Join("\n", commands) + "\n");
-			process.StandardInput.Close();
-			Assert.True(process.WaitForExit(300000), "the host did not finish");
-			output.Wait();
 		}
 
 		[Fact]

@@ -255,22 +255,6 @@ namespace Tests
 	[Collection("Engine")]
 	public class ServiceRules
 	{
-		static string Printed(Action action)
-		{
-			var output = new StringWriter();
-			var console = Console.Out;
-			Console.SetOut(output);
-			try
-			{
-				action();
-			}
-			finally
-			{
-				Console.SetOut(console);
-			}
-			return output.ToString();
-		}
-
 		[Fact]
 		public void OnlyThePremiumProductRemovesAds()
 		{
@@ -281,11 +265,11 @@ namespace Tests
 			var iap = world.Add<DropnUp.IAPManager>("IAP", i => i.products.premium = "com.fennevo.dropnup.premium");
 			var store = UnityEngine.Purchasing.CodelessIAPStoreListener.Instance;
 
-			var unknown = Printed(() => iap.OnPurchaseCompleted(store.GetProduct("coins")));
+			var unknown = RulesWorld.Printed(() => iap.OnPurchaseCompleted(store.GetProduct("coins")));
 			Assert.Contains("[Analytics] purchase_complete item=Unknown id=coins", unknown);
 			Assert.False(DropnUp.Player.Instance.data.hasRemovedAds);
 
-			var premium = Printed(() => iap.OnPurchaseCompleted(store.GetProduct("com.fennevo.dropnup.premium")));
+			var premium = RulesWorld.Printed(() => iap.OnPurchaseCompleted(store.GetProduct("com.fennevo.dropnup.premium")));
 			Assert.Contains("[Analytics] purchase_complete item=Premium id=com.fennevo.dropnup.premium", premium);
 			Assert.True(DropnUp.Player.Instance.data.hasRemovedAds);
 			Assert.False(DropnUp.AdsManager.Instance.ShowAds);
@@ -303,7 +287,7 @@ namespace Tests
 			var ads = world.Add<DropnUp.AdsManager>("Ads", a => a.InterstitialMoment = DropnUp.AdMoment.GameOverEnter);
 			DropnUp.Player.Instance.data.hasPowerUps = true;
 			DropnUp.Player.Instance.data.score.OnNewValue(17);
-			Printed(() =>
+			RulesWorld.Printed(() =>
 			{
 				ads.PrepareInterstitial();
 				world.Frames(0.1f);
