@@ -24,17 +24,7 @@ namespace Host
 
 		public static GameObject Object(string name, GameObject parent, bool active = true)
 		{
-			var go = new GameObject(name);
-			if (!active)
-			{
-				go.SetActive(false);
-			}
-			if (parent != null)
-			{
-				go.transform.SetParent(parent.transform, false);
-				go.layer = parent.layer;
-			}
-			return go;
+			return Place(new GameObject(name), parent, active);
 		}
 
 		/// <summary>A child with a RectTransform, for UI.</summary>
@@ -45,7 +35,12 @@ namespace Host
 
 		public static GameObject UI(string name, GameObject parent, bool active = true)
 		{
-			var go = new GameObject(name, typeof(RectTransform));
+			return Place(new GameObject(name, typeof(RectTransform)), parent, active);
+		}
+
+		/// <summary>Puts a new object under its parent, on the parent's layer, before anything wakes.</summary>
+		static GameObject Place(GameObject go, GameObject parent, bool active)
+		{
 			if (!active)
 			{
 				go.SetActive(false);

@@ -11,6 +11,9 @@ namespace Host
 		// The launcher's height: the first grid (8 lines) ends near y 9, the piece slides 1.2 above it.
 		const float LauncherY = 10.5f;
 
+		// The loaded Game scene's screenshot, which the game-over share buttons hand on to.
+		static ScreenshotUI screenshotUI;
+
 		static void Game()
 		{
 			// Woken first: the indicator and pieces read it. A root, as it keeps itself across loads.
@@ -164,7 +167,7 @@ namespace Host
 				v.enabled = false;
 			});
 			var screenshot = Make.UI("Screenshot", ui, false);
-			screenshot.Add<ScreenshotUI>(s =>
+			screenshotUI = screenshot.Add<ScreenshotUI>(s =>
 			{
 				s.title = Make.Text(screenshot, "Screenshot Title", "Drop'n Up").rectTransform;
 				s.scoreLabel = Make.Text(screenshot, "Screenshot Score Label");

@@ -27,12 +27,7 @@ namespace Host
 
 			// The score group: last and best, with their particles for a new record.
 			var scoreGroup = Make.UI("Score", canvas);
-			Make.Text(scoreGroup, "Last Score Label", I2.Loc.LocalizationManager.GetTranslation("Stats/Score"));
-			var lastScore = Make.Text(scoreGroup, "Last Score", "0");
-			lastScore.gameObject.Add<Animator>();
-			Make.Text(scoreGroup, "Best Score Label", I2.Loc.LocalizationManager.GetTranslation("Stats/Highscore"));
-			var bestScore = Make.Text(scoreGroup, "Best Score", "0");
-			bestScore.gameObject.Add<Animator>();
+			var (lastScore, bestScore) = ScoreTexts(scoreGroup, "Last Score");
 
 			var background = Make.Button(canvas.gameObject, "Background");
 			var backgroundButton = background.gameObject.Add<BackgroundButton>(b =>
@@ -165,12 +160,7 @@ namespace Host
 			Make.Text(canvas.gameObject, "Pause Title", I2.Loc.ScriptLocalization.Title.Pause);
 
 			var scoreGroup = Make.UI("Score", canvas);
-			Make.Text(scoreGroup, "Score Label", I2.Loc.LocalizationManager.GetTranslation("Stats/Score"));
-			var score = Make.Text(scoreGroup, "Score", "0");
-			score.gameObject.Add<Animator>();
-			Make.Text(scoreGroup, "Best Score Label", I2.Loc.LocalizationManager.GetTranslation("Stats/Highscore"));
-			var best = Make.Text(scoreGroup, "Best Score", "0");
-			best.gameObject.Add<Animator>();
+			var (score, best) = ScoreTexts(scoreGroup, "Score");
 
 			var buttons = Make.UI("Buttons", canvas);
 			var resume = Make.Button(buttons, "Resume", menu.ResumeGame);
@@ -230,14 +220,13 @@ namespace Host
 			var mainMenu = Make.Button(canvas.gameObject, "Main Menu", menu.GoToMainMenu);
 
 			// The corner button (Share, or Remove Ads after an interstitial) and the share button it shows beside it.
-			var screenshot = FindInScene<ScreenshotUI>("Game");
 			var share = MenuObject(canvas.gameObject, "Share", new Vector3(-3f, 13.5f, -1), Vector3.one * 0.6f);
 			var shareButton = share.Add<ShareButton>(s =>
 			{
 				s.successSound = SFX.Global.Success;
 				s.successParticles = SuccessParticles();
 				s.gameOverUI = fade;
-				s.screenshotUI = screenshot;
+				s.screenshotUI = screenshotUI;
 			});
 			ClickListener(share, shareButton.Share);
 			var corner = MenuObject(canvas.gameObject, "Corner", new Vector3(3f, 13.5f, -1), Vector3.one * 0.6f);
@@ -246,7 +235,7 @@ namespace Host
 				c.successSound = SFX.Global.Success;
 				c.successParticles = SuccessParticles();
 				c.gameOverUI = fade;
-				c.screenshotUI = screenshot;
+				c.screenshotUI = screenshotUI;
 				c.icon = Make.UI("Corner Icon", corner).Add<Image>();
 				c.text = Make.Text(corner, "Corner Text");
 				c.spotlights = Make.Object("Corner Spotlights", corner);
@@ -274,6 +263,18 @@ namespace Host
 			menu.buttonsGroup = buttons;
 			menu.gameOverMusic = new Sound(Make.Clip("Game Over", 30), null, 1, 1);
 			root.SetActive(true);
+		}
+
+		/// <summary>A score and the best score, each under its label, with the animators that play on a new record.</summary>
+		static (Text score, Text best) ScoreTexts(GameObject group, string scoreName)
+		{
+			Make.Text(group, scoreName + " Label", I2.Loc.LocalizationManager.GetTranslation("Stats/Score"));
+			var score = Make.Text(group, scoreName, "0");
+			score.gameObject.Add<Animator>();
+			Make.Text(group, "Best Score Label", I2.Loc.LocalizationManager.GetTranslation("Stats/Highscore"));
+			var best = Make.Text(group, "Best Score", "0");
+			best.gameObject.Add<Animator>();
+			return (score, best);
 		}
 
 		/// <summary>An OnClickListener (after the object's collider) whose onClick calls the action.</summary>
@@ -341,30 +342,6 @@ namespace Host
 				go.Add<MeshRenderer>(r => r.sharedMaterial = Make.Material("Piece Preview"));
 				return go;
 			});
-		}
-
-		/// <summary>A component anywhere in a loaded scene, inactive objects included.</summary>
-		static T FindInScene<T>(string scene) where T : Component
-		{
-			foreach (var root in UnityEngine.SceneManagement.SceneManager.GetSceneByName(scene).GetRootGameObjects())
-			{
-				var found = FindBelow<T>(root.transform);
-				if (found != null)
-				{
-					return found;
-				}
-			}
-			return null;
-		}
-
-		static T FindBelow<T>(Transform t) where T : Component
-		{
-			var found = t.GetComponent<T>();
-			for (int i = 0; found == null && i < t.childCount; i++)
-			{
-				found = FindBelow<T>(t.GetChild(i));
-			}
-			return found;
 		}
 	}
 }

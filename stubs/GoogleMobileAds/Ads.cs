@@ -31,6 +31,22 @@ namespace GoogleMobileAds.Api
 				}
 			});
 		}
+
+		/// <summary>
+		/// A loaded ad shows once: it opens now, <paramref name="onLaterFrame"/> runs on a later frame,
+		/// and it must be loaded again.
+		/// </summary>
+		internal static void Show(string kind, ref bool loaded, Action onLaterFrame)
+		{
+			if (!loaded)
+			{
+				Console.WriteLine($"[Ads] {kind} not loaded");
+				return;
+			}
+			loaded = false;
+			Console.WriteLine($"[Ads] {kind} shown");
+			Timing.CallDelayed(0f, onLaterFrame);
+		}
 	}
 
 	public class BannerView
@@ -110,14 +126,7 @@ namespace GoogleMobileAds.Api
 		/// </summary>
 		public void Show()
 		{
-			if (!loaded)
-			{
-				Console.WriteLine("[Ads] interstitial not loaded");
-				return;
-			}
-			loaded = false;
-			Console.WriteLine("[Ads] interstitial shown");
-			Timing.CallDelayed(0f, () =>
+			AdLoad.Show("interstitial", ref loaded, () =>
 			{
 				Console.WriteLine("[Ads] interstitial closed");
 				OnAdClosed?.Invoke(this, EventArgs.Empty);
@@ -162,14 +171,7 @@ namespace GoogleMobileAds.Api
 		/// </summary>
 		public void Show()
 		{
-			if (!loaded)
-			{
-				Console.WriteLine("[Ads] rewarded not loaded");
-				return;
-			}
-			loaded = false;
-			Console.WriteLine("[Ads] rewarded shown");
-			Timing.CallDelayed(0f, () =>
+			AdLoad.Show("rewarded", ref loaded, () =>
 			{
 				Console.WriteLine("[Ads] rewarded granted");
 				OnAdRewarded?.Invoke(this, new Reward());

@@ -303,39 +303,13 @@ namespace UnityEngine
 			m_StaticBody = null;
 		}
 
-		/// <summary>Slab test of a ray against the world bounds; a ray that starts inside does not hit, as in Unity.</summary>
+		/// <summary>The ray against the world bounds; a ray that starts inside does not hit, as in Unity.</summary>
 		internal bool Internal_RaycastBounds(Ray ray, float maxDistance, out float distance)
 		{
+			if (Internal_IsLive && gameObject != null && bounds.IntersectRay(ray, out distance) && distance >= 0f && distance <= maxDistance)
+				return true;
 			distance = 0f;
-			if (!Internal_IsLive || gameObject == null)
-				return false;
-			Vector3 center = transform.position;
-			Vector3 extents = WorldExtents();
-			Vector3 origin = ray.origin;
-			Vector3 direction = ray.direction;
-			float near = float.NegativeInfinity;
-			float far = float.PositiveInfinity;
-			for (int axis = 0; axis < 3; axis++)
-			{
-				float o = axis == 0 ? origin.x : axis == 1 ? origin.y : origin.z;
-				float d = axis == 0 ? direction.x : axis == 1 ? direction.y : direction.z;
-				float c = axis == 0 ? center.x : axis == 1 ? center.y : center.z;
-				float e = axis == 0 ? extents.x : axis == 1 ? extents.y : extents.z;
-				if (Math.Abs(d) < 1e-12f)
-				{
-					if (o < c - e || o > c + e)
-						return false;
-					continue;
-				}
-				float t1 = (c - e - o) / d;
-				float t2 = (c + e - o) / d;
-				near = Math.Max(near, Math.Min(t1, t2));
-				far = Math.Min(far, Math.Max(t1, t2));
-			}
-			if (far < near || near < 0f || near > maxDistance)
-				return false;
-			distance = near;
-			return true;
+			return false;
 		}
 
 		#endregion
