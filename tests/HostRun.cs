@@ -20,12 +20,23 @@ namespace Tests
 		{
 			var data = NewDataFolder();
 			Run(data, "wait 1", "quit");
-			var file = Path.Combine(data, "Player.ins");
-			var player = JsonNode.Parse(File.ReadAllText(file));
-			player["score"] = new JsonObject { ["first"] = last, ["last"] = last, ["best"] = best, ["average"] = last, ["count"] = 2 };
-			player["hasCompletedTutorial"] = true;
-			File.WriteAllText(file, player.ToJsonString());
+			EditSave(data, player =>
+			{
+				player["score"] = new JsonObject { ["first"] = last, ["last"] = last, ["best"] = best, ["average"] = last, ["count"] = 2 };
+				player["hasCompletedTutorial"] = true;
+			});
 			return data;
+		}
+
+		/// <summary>The player's save in a data folder, as the game wrote it.</summary>
+		public static JsonNode Save(string data) => JsonNode.Parse(File.ReadAllText(Path.Combine(data, "Player.ins")));
+
+		/// <summary>Changes the player's save in a data folder.</summary>
+		public static void EditSave(string data, Action<JsonNode> edit)
+		{
+			var player = Save(data);
+			edit(player);
+			File.WriteAllText(Path.Combine(data, "Player.ins"), player.ToJsonString());
 		}
 
 		public static string Run(string data, params string[] commands) => RunWith(data, "", commands);

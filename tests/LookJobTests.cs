@@ -1,8 +1,5 @@
 using System;
-using System.Collections.Generic;
-using System.Diagnostics;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
@@ -51,10 +48,7 @@ namespace Tests
 		{
 			// A returning player whose device (saved at the first start) has a narrow screen.
 			var data = HostRun.ReturningPlayer();
-			var file = Path.Combine(data, "Player.ins");
-			var player = JsonNode.Parse(File.ReadAllText(file));
-			player["deviceResolution"] = new JsonObject { ["width"] = 720, ["height"] = 1600 };
-			File.WriteAllText(file, player.ToJsonString());
+			HostRun.EditSave(data, player => player["deviceResolution"] = new JsonObject { ["width"] = 720, ["height"] = 1600 });
 			var output = HostRun.RunWith(data, "--screen 720x1600 --fps 20",
 				new[] { "wait 4", "screen" }.Concat(PlayARound.Skip(1).Take(2)).Append("wait 10").Append("screen")
 				.Concat(PlayARound.Skip(3)).Append("quit").ToArray());

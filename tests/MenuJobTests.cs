@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -26,15 +25,6 @@ namespace Tests
 			return commands.ToArray();
 		}
 
-		static JsonNode Save(string data) => JsonNode.Parse(File.ReadAllText(Path.Combine(data, "Player.ins")));
-
-		static void Edit(string data, Action<JsonNode> edit)
-		{
-			var player = Save(data);
-			edit(player);
-			File.WriteAllText(Path.Combine(data, "Player.ins"), player.ToJsonString());
-		}
-
 		[Fact]
 		public void MainMenuShowsLastAndBestScoreAndKeepsTheToggles()
 		{
@@ -44,7 +34,7 @@ namespace Tests
 			Assert.Contains("Best Score: 42", output);
 			Assert.Contains("Version: 1.0", output);
 			Assert.Contains("Tip Description: Tap a piece to choose how your blocks look.", output);
-			Assert.Equal(false, (bool)Save(data)["music"]);
+			Assert.Equal(false, (bool)HostRun.Save(data)["music"]);
 			Assert.Contains("\"enabled\":false", File.ReadAllText(Path.Combine(data, "SFX.ins")));
 		}
 
@@ -56,13 +46,13 @@ namespace Tests
 			var output = HostRun.Run(locked, "wait 4", "drag 700 960 340 960 0.3", "wait 2", "screen", "quit");
 			Assert.Contains("Progress: 0/30", output);
 			Assert.Contains("Progress: 0/60", output);
-			Assert.Equal("Standard", (string)Save(locked)["selectedPiece"]);
+			Assert.Equal("Standard", (string)HostRun.Save(locked)["selectedPiece"]);
 
 			// Owned: the same drag makes it the selected piece.
 			var owned = HostRun.ReturningPlayer();
-			Edit(owned, p => p["obtainedPieces"] = new JsonArray("Standard", "Warming Up"));
+			HostRun.EditSave(owned, p => p["obtainedPieces"] = new JsonArray("Standard", "Warming Up"));
 			HostRun.Run(owned, "wait 4", "drag 700 960 340 960 0.3", "wait 2", "quit");
-			Assert.Equal("Warming Up", (string)Save(owned)["selectedPiece"]);
+			Assert.Equal("Warming Up", (string)HostRun.Save(owned)["selectedPiece"]);
 		}
 
 		[Fact]
@@ -85,7 +75,7 @@ namespace Tests
 			{
 				var data = HostRun.ReturningPlayer();
 				HostRun.RunAtHour(hour, data, "wait 3", "click Background", "wait 1", "quit");
-				Assert.Equal(expected, (string)Save(data)["selectedBackground"]);
+				Assert.Equal(expected, (string)HostRun.Save(data)["selectedBackground"]);
 			}
 		}
 
@@ -104,7 +94,7 @@ namespace Tests
 			Assert.Contains("Error: no active object named Leaderboards", first);
 
 			var data = HostRun.ReturningPlayer();
-			Edit(data, p => p["tipsSeen"] = new JsonArray(3));
+			HostRun.EditSave(data, p => p["tipsSeen"] = new JsonArray(3));
 			var output = HostRun.Run(data, "wait 4", "click Leaderboards", "wait 1", "click Achievements", "wait 1", "quit");
 			Assert.Contains("[GameServices] show leaderboard all", output);
 			Assert.Contains("[GameServices] show achievements", output);

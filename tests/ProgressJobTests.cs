@@ -15,14 +15,9 @@ namespace Tests
 		static string Player(Action<JsonNode> change, int last = 17, int best = 42)
 		{
 			var data = HostRun.ReturningPlayer(last, best);
-			var file = Path.Combine(data, "Player.ins");
-			var player = JsonNode.Parse(File.ReadAllText(file));
-			change(player);
-			File.WriteAllText(file, player.ToJsonString());
+			HostRun.EditSave(data, change);
 			return data;
 		}
-
-		static JsonNode Saved(string data) => JsonNode.Parse(File.ReadAllText(Path.Combine(data, "Player.ins")));
 
 		/// <summary>Releases a piece every interval, as a player drops each new piece near the middle.</summary>
 		static IEnumerable<string> Drops(int count, double interval) =>
@@ -73,7 +68,7 @@ namespace Tests
 			Assert.Contains("Tutorial completion messages shown", output);
 			Assert.Contains("Tip Title: Tutorial complete", output);
 			Assert.Contains("Next Rank: Apprentice", output);
-			Assert.True((bool)Saved(data)["hasCompletedTutorial"]);
+			Assert.True((bool)HostRun.Save(data)["hasCompletedTutorial"]);
 
 			var again = HostRun.Run(data, "wait 5", "screen");
 			Assert.DoesNotContain("Hint: Tap to drop the block", again);
@@ -133,7 +128,7 @@ namespace Tests
 			Assert.Contains("Tip Title: Amazing!", output);
 			Assert.Contains("Tip Description: You unlocked a new piece. Choose it in the main menu.", output);
 			Assert.Contains("character=Warming Up", output);
-			var saved = Saved(data);
+			var saved = HostRun.Save(data);
 			Assert.Contains("Warming Up", saved["obtainedPieces"].AsArray().Select(n => (string)n));
 			Assert.True((bool)saved["achievements"]["warmingUp"]["isCompleted"]);
 		}
@@ -160,7 +155,7 @@ namespace Tests
 			Assert.Contains($"Last Score: {last}", second);
 			Assert.Contains("Best Score: 42", second);
 			Assert.Equal("{\"enabled\":false}", File.ReadAllText(Path.Combine(data, "SFX.ins")));
-			var saved = Saved(data);
+			var saved = HostRun.Save(data);
 			Assert.False((bool)saved["music"]);
 			Assert.True((bool)saved["hasCompletedTutorial"]);
 			Assert.Equal(3, (int)saved["score"]["count"]);

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
@@ -41,10 +40,7 @@ namespace Tests
 		{
 			// A returning player who has seen the gameplay tips, power-up still locked.
 			var data = HostRun.ReturningPlayer();
-			var file = Path.Combine(data, "Player.ins");
-			var player = JsonNode.Parse(File.ReadAllText(file));
-			player["tipsSeen"] = new JsonArray(2, 3);
-			File.WriteAllText(file, player.ToJsonString());
+			HostRun.EditSave(data, player => player["tipsSeen"] = new JsonArray(2, 3));
 
 			AppContext.SetData("RulesTurns.Tilt", tilt);
 			var output = InProcessGame.Run(data, LandAtTilt);
