@@ -205,16 +205,22 @@ namespace Host
 			Frame();
 		}
 
-		/// <summary>The app is opened from a notification carrying KEY=VALUE data (Firebase Messaging's part).</summary>
+		/// <summary>The app is opened from a notification carrying KEY=VALUE data (Firebase Messaging's part); a word without '=' continues the value before it.</summary>
 		static void Notify(string[] pairs)
 		{
 			var data = new Dictionary<string, string>();
+			string key = null;
 			foreach (var pair in pairs)
 			{
 				int equals = pair.IndexOf('=');
 				if (equals > 0)
 				{
-					data[pair.Substring(0, equals)] = pair.Substring(equals + 1);
+					key = pair.Substring(0, equals);
+					data[key] = pair.Substring(equals + 1);
+				}
+				else if (key != null)
+				{
+					data[key] += " " + pair;
 				}
 			}
 			Firebase.Messaging.FirebaseMessaging.StandIn_Open(data);

@@ -58,10 +58,11 @@ namespace Tests
 		[Fact]
 		public void TheFirstGameRunsTheTutorialToCompletionAndNotAgain()
 		{
-			// Step 1 fills line 1's gap, step 2 line 2's, step 3 tips a block off the ledge, step 4 lands a triple.
+			// The README's commands: step 1 fills line 1's gap, step 2 line 2's, step 3 tips a block off the ledge,
+			// step 4 lands a triple; then blocks dropped to the game's end.
 			var data = HostRun.NewDataFolder();
-			var output = HostRun.Run(data, "wait 4.4333", "press Release", "wait 6.5833", "press Release", "wait 6.5",
-				"press Release", "wait 5", "press Release", "wait 16", "screen", "quit");
+			var output = HostRun.Run(data, new[] { "wait 4.4333", "press Release", "wait 6.5833", "press Release", "wait 6.5",
+				"press Release", "wait 5", "press Release", "wait 16", "screen" }.Concat(Drops(20, 0.6)).Concat(new[] { "wait 5", "quit" }).ToArray());
 			for (int step = 1; step <= 4; step++)
 				Assert.Contains($"[Analytics] tutorial_step{step}_complete attemps=0", output);
 			Assert.Contains("[Analytics] tutorial_complete", output);
@@ -69,8 +70,10 @@ namespace Tests
 			Assert.Contains("Tip Title: Tutorial complete", output);
 			Assert.Contains("Next Rank: Apprentice", output);
 			Assert.True((bool)HostRun.Save(data)["hasCompletedTutorial"]);
+			Assert.Contains("[Analytics] level_end", output.Split("[Analytics] tutorial_complete")[1]);
 
 			var again = HostRun.Run(data, "wait 5", "screen");
+			Assert.Contains("scenes: System, Game, Main Menu", again);
 			Assert.DoesNotContain("Hint: Tap to drop the block", again);
 			Assert.DoesNotContain("Tip Description: Release to drop the block.", again);
 		}

@@ -167,10 +167,13 @@ namespace Tests
 		[Fact]
 		public void NotificationStartsAGameWithItsThemeAndGrantsRewinds()
 		{
-			var output = HostRun.Run(HostRun.ReturningPlayer(), "wait 3", "notify type=reward action=play theme=Standard item=rewind value=2", "wait 2", "screen", "quit");
-			var opened = After(output, "notify type=reward action=play theme=Standard item=rewind value=2");
+			// A value's words after a space stay with it: the piece's name holds one.
+			var data = HostRun.ReturningPlayer();
+			var output = HostRun.Run(data, "wait 3", "notify type=reward action=play theme=Warming Up item=rewind value=3", "wait 2", "screen", "quit");
+			var opened = After(output, "notify type=reward action=play theme=Warming Up item=rewind value=3");
 			Assert.Contains("[Analytics] level_start level_name=Game #3", opened);
-			Assert.Contains("Rewinds: 7", After(opened, "screen"));
+			Assert.Contains("Rewinds: 8", After(opened, "screen"));
+			Assert.Equal("Warming Up", (string)HostRun.Save(data)["selectedPiece"]);
 		}
 	}
 
