@@ -86,7 +86,7 @@ namespace DropnUp
                     DynamicGradient.Instance.bottomColor = Color.HSVToRGB(
                         bottomH,
                         Mathf.Lerp(bottomS * saturationFactor, bottomS, progress),
-                        Mathf.Lerp(bottomB * brightnessFactor, bottomB, progress + progress)
+                        Mathf.Lerp(bottomB * brightnessFactor, bottomB, progress)
                     );
 
                     DynamicGradient.Instance.Apply();

@@ -694,7 +694,7 @@ namespace DropnUp
 			InGameMenu.ClearGameplayMessages();
 			GameTip.Instance?.Hide();
 
-     		if (extraLifeGrantedAtScore == 0 && (Player.Instance.data.gamesPlayed == 0 || (Session.Instance.data.gamesPlayed > 1 && ((Session.Instance.data.gamesPlayed + 1) % 3 == 0) ) ) && Player.Instance.data.score.best < GamePieceSettings.Instance.minSpecialScore && Score < GamePieceSettings.Instance.minSpecialScore)
+     		if (extraLivesGranted == 0 && (Player.Instance.data.gamesPlayed == 0 || (Session.Instance.data.gamesPlayed > 1 && ((Session.Instance.data.gamesPlayed + 1) % 3 == 0) ) ) && Player.Instance.data.score.best < GamePieceSettings.Instance.minSpecialScore && Score < GamePieceSettings.Instance.minSpecialScore)
 			{
 				ExtraLifeUI.GrantFreeExtraLife();
 				extraLifeGrantedAtScore = Score;
@@ -1249,6 +1249,9 @@ namespace DropnUp
 		/// </summary>
 		private IEnumerator _Reveal3DGround(float duration = 0.3f)
 		{
+			// A game can end before any piece has landed, so before OnPieceLanded created it.
+			if (ground3D == null)
+				Create3DGround();
 			ground3D.SetActive(true);
 
 			float progress = 0; 

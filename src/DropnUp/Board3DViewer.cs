@@ -240,7 +240,8 @@ namespace DropnUp
 				}
 			}
 
-			if (AdsManager.Instance.IsShowingBanner && AdsManager.Instance.bannerPosition.Equals(GoogleMobileAds.Api.AdPosition.Top))
+			bool topBanner = AdsManager.Instance.IsShowingBanner && AdsManager.Instance.bannerPosition.Equals(GoogleMobileAds.Api.AdPosition.Top);
+			if (topBanner)
 			{
 				// Adds 3 units of height so the board shrinks further and stays clear of a top
 				// banner.
@@ -252,6 +253,9 @@ namespace DropnUp
 			movementSpeed = distance / duration;
 
 			var targetScaleRatio = ScaleFactor;
+			// The 3 units count for the scale alone; height stays the board's own height.
+			if (topBanner)
+				height -= 3;
 
 			var scale = Board.instance.gameObject.transform.localScale;
 			targetScale = new Vector3(scale.x * targetScaleRatio, scale.y * targetScaleRatio, scale.z * targetScaleRatio);

@@ -71,6 +71,11 @@ namespace DropnUp {
         private float defaultBlur;
 
         /// <summary>
+        /// The running blur fade, stopped when a later request comes.
+        /// </summary>
+        private CoroutineHandle blurHandle;
+
+        /// <summary>
         /// The default value that the <see cref="bloom"/> image effect's blur size has.
         /// </summary>
         private float defaultBloomBlur;
@@ -236,12 +241,14 @@ namespace DropnUp {
             if (blur == null) {
                 return;
             }
+            // A fade still running would undo this request when it ends.
+            Timing.KillCoroutines(blurHandle);
             // A zero duration would divide by zero in the lerp, so it switches instantly instead.
             if (transition && !blurTransitionDuration.Equals(0f)) {
-                // CancelWith stops the fade if this object is destroyed. Overlapping calls are not
-                // cancelled, so two fades can run at once.
-                Timing.RunCoroutine(_SetBlur(enabled, transition).CancelWith(gameObject));
+                // CancelWith stops the fade if this object is destroyed.
+                blurHandle = Timing.RunCoroutine(_SetBlur(enabled, transition).CancelWith(gameObject));
             } else {
+                blur.blurSize = (enabled) ? defaultBlur : 0f;
                 blur.enabled = enabled;
             }
         }
@@ -250,9 +257,9 @@ namespace DropnUp {
         /// The coroutine-implementation to smoothly set the blur.
         /// </summary>
         private IEnumerator<float> _SetBlur(bool enabled, bool transition) {
-            // Stops early if the blur is already in the requested state, so a repeated call does
-            // not restart the fade.
-            if (blur.enabled == enabled) {
+            // Stops early if the blur is already fully in the requested state; an enabled blur left
+            // part-way by a stopped fade fades in again.
+            if (blur.enabled == enabled && (!enabled || blur.blurSize.Equals(defaultBlur))) {
                 yield break;
             }
 

@@ -348,6 +348,7 @@ namespace DropnUp {
 
 				if(currentPiece == null) {
 					SetPieceForLaunch(null, targetScaleFactor);
+					yield break;
 				}
 			}
 
@@ -522,10 +523,13 @@ namespace DropnUp {
 				currentPiece.CollisionAudio.pitch *= launchPitchFactor;
 				currentPiece.CollisionAudio.Play();
 
+				// The launched piece is kept, since currentPiece may be the next one by then; the
+				// call is dropped if the piece is destroyed first.
+				GamePiece launched = currentPiece;
 				Timing.CallDelayed(currentPiece.CollisionAudio.clip.length, () => {
-					currentPiece.CollisionAudio.volume /= launchVolumeFactor;
-					currentPiece.CollisionAudio.pitch /= launchPitchFactor;
-				});
+					launched.CollisionAudio.volume /= launchVolumeFactor;
+					launched.CollisionAudio.pitch /= launchPitchFactor;
+				}, launched.gameObject);
 			}
 
 			// The first increment also starts the timer checks in Update.

@@ -75,7 +75,7 @@ namespace DropnUp {
 				if(Board.instance.isRunning) {
 					Show(true);
 				}
-			});
+			}, gameObject);
 		}
 
 		private void OnGameCompleted(int score, int lineReached, float duration) {

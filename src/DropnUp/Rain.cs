@@ -87,7 +87,7 @@ namespace DropnUp
         {
             // Lightning is switched on only after half the rain transition, and only if rain is
             // still playing then, so strikes do not come before the rain has faded in.
-            if (!IsPlaying && !lightningStrikes.enabled)
+            if (!IsPlaying)
             {
                 lightningStrikes.enabled   = false;
                 Timing.CallDelayed(

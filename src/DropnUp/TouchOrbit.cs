@@ -180,11 +180,11 @@ namespace DropnUp
 					panVelocity = new Vector2(gesture.VelocityX * 0.01f, gesture.VelocityY * 0.01f);
 					if (OrbitXSpeed == 0.0f)
 					{
-						panVelocity.x = 0.0f;
+						panVelocity.y = 0.0f;
 					}
 					if (OrbitYSpeed == 0.0f)
 					{
-						panVelocity.y = 0.0f;
+						panVelocity.x = 0.0f;
 					}
 				}
 				SetHiddenObjectsVisibility(true);

@@ -64,9 +64,9 @@ namespace DropnUp
                 piece.hasSpecialFeatures = false;
                 piece.CalculateLines();
 
-                // Cycles through the palette by piece index; with 4 materials the range is 3.01,
-                // so i = 0..3 map to 0..3 and i = 4 wraps to about 0.99, truncating to 0.
-                int paletteID = (int)Mathf.Repeat(i, Theme.Piece.materials.Length - 0.99f);
+                // Cycles through the palette by piece index; with 4 materials i = 0..3 map to 0..3
+                // and i = 4 wraps to 0.
+                int paletteID = (int)Mathf.Repeat(i, Theme.Piece.materials.Length);
                 piece.Renderer.material = Theme.Piece.materials[paletteID];
                 // Pieces start hidden and are revealed one by one by _ShowPieces.
                 piece.Renderer.enabled = false;

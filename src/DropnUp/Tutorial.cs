@@ -233,7 +233,7 @@ namespace DropnUp
                     if (!steps[step].shouldMakePerfectLine)
                     {
                         // On step 2 the piece must also end left of x = -4.85 in local space.
-                        if (currentStep == 2 && piece.transform.localPosition.x > -4.85f)
+                        if (step == 2 && piece.transform.localPosition.x > -4.85f)
                             OnStepFailed();
                         else
                             OnStepCompleted(step);
