@@ -2,6 +2,7 @@ using System;
 using DropnUp;
 using Fennevo;
 using Fennevo.Analysis;
+using Fennevo.Audio;
 using Fennevo.Responsive;
 using UnityEngine;
 using Xunit;
@@ -62,6 +63,125 @@ namespace Tests
 			DynamicGradient.SetIntensity(4);
 			DynamicGradient.ChangeIntensity(-1);
 			Assert.Equal(4f, gradient.intensity);
+		}
+
+		/// <summary>A sky gradient on a dynamic background, started.</summary>
+		private static DynamicGradient Sky(RulesWorld world)
+		{
+			RenderSettings.skybox = new Material((Shader)null);
+			DynamicGradient.Instance = null;
+			var gradient = world.Add<DynamicGradient>("Gradient");
+			Theme.instance = world.Sleeping<Theme>();
+			Theme.instance.currentBackground = ScriptableObject.CreateInstance<BackgroundProfile>();
+			Theme.instance.currentBackground.dynamicGradient = true;
+			world.Frames(0.02f);
+			return gradient;
+		}
+
+		[Fact]
+		public void ASecondSkyTransitionReplacesTheFirstAndStopStopsIt()
+		{
+			using var world = new RulesWorld();
+			var gradient = Sky(world);
+			DynamicGradient.TransitionBackground(0.1f);
+			DynamicGradient.TransitionBackground(0.1f);
+			DynamicGradient.StopTransition();
+			float hue = gradient.HueTop;
+			world.Frames(1);
+			Assert.Equal(hue, gradient.HueTop);
+		}
+
+		[Fact]
+		public void AFlashCutShortByDisablingLetsTheNextOnePlay()
+		{
+			using var world = new RulesWorld();
+			var gradient = Sky(world);
+			var flash = world.Add<BackgroundFlash>("Lightning");
+			flash.Play();
+			world.Frames(0.5f);
+			flash.enabled = false;
+			flash.enabled = true;
+			var before = gradient.topColor;
+			flash.Play();
+			world.Frames(0.05f);
+			Assert.NotEqual(before, gradient.topColor);
+		}
+
+		[Fact]
+		public void AGuidelineHiddenAndShownWithATransitionGrowsBackToItsWidth()
+		{
+			using var world = new RulesWorld();
+			world.Add<InAnimator>("In Animator");
+			var guideline = world.Add<Guideline>("Guideline");
+			world.Frames(0.02f);
+			guideline.transform.localScale = new Vector3(2, 1, 1);
+			guideline.Show();
+			guideline.Hide(0.2f);
+			world.Frames(0.5f);
+			guideline.Show(0.2f);
+			world.Frames(0.5f);
+			Assert.Equal(2f, guideline.transform.localScale.x, 3);
+		}
+
+		[Fact]
+		public void AmbientColoringBeforeStartColoursTheRenderer()
+		{
+			using var world = new RulesWorld();
+			DynamicGradient.Instance = null;
+			var coloring = world.Sleeping<MinimalistColoring>();
+			coloring.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
+			coloring.ambientColoring = true;
+			coloring.ApplyAmbientColoring();
+			Assert.Equal(Color.white, coloring.GetColor());
+		}
+
+		[Fact]
+		public void AnAnimatedObjectStopsItsAnimatorWhileLiftedAboveTheBanner()
+		{
+			using var world = new RulesWorld();
+			var lifted = world.Sleeping<AboveBannerAd>();
+			var animator = lifted.gameObject.AddComponent<Animator>();
+			lifted.disableAnimations = true;
+			lifted.ApplyOffset(100);
+			Assert.False(animator.enabled);
+			lifted.ApplyOffset(0);
+			Assert.True(animator.enabled);
+		}
+
+		/// <summary>A Music playing the current piece's track (0.8 volume), started without a fade.</summary>
+		private static Music PieceMusic(RulesWorld world, bool enableBeforeAuth)
+		{
+			Theme.instance = world.Sleeping<Theme>();
+			Theme.instance.currentPiece = ScriptableObject.CreateInstance<PieceProfile>();
+			Theme.instance.currentPiece.music = new Sound(AudioClip.Create("Track", 44100, 1, 44100, false), null, 0.8f, 1f);
+			var music = world.Add<Music>("Music", m =>
+			{
+				m.source = m.gameObject.AddComponent<AudioSource>();
+				m.enableBeforeAuth = enableBeforeAuth;
+				m.transitionDuration = 0;
+			});
+			world.Frames(0.02f);
+			return music;
+		}
+
+		[Fact]
+		public void MusicHeldBackUntilSignInStartsWhenSignInCompletes()
+		{
+			using var world = new RulesWorld();
+			world.Add<GameServicesManager>("Game Services");
+			PieceMusic(world, enableBeforeAuth: false);
+			EventManager.Trigger_OnSocialAuthCompleted(true);
+			Assert.True(Music.IsPlaying);
+		}
+
+		[Fact]
+		public void MusicVolumeComesBackFromAZeroFactor()
+		{
+			using var world = new RulesWorld();
+			var music = PieceMusic(world, enableBeforeAuth: true);
+			music.VolumeFactor = 0;
+			music.VolumeFactor = 0.5f;
+			Assert.Equal(0.4f, music.source.volume, 3);
 		}
 
 		[Theory]

@@ -36,7 +36,7 @@ namespace DropnUp
 		public float appliedOffset;
 
 		[UnityEngine.Tooltip("Set this to true whenever the animation transforms the position as well")]
-		public readonly bool disableAnimations = false;
+		public bool disableAnimations = false;
 
 		bool bannerChanged;
 

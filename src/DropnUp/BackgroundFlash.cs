@@ -106,7 +106,6 @@ namespace DropnUp
                     );
 
                     DynamicGradient.Instance.Apply();
-                    // isPlaying is cleared only in this completion callback.
                     isPlaying = false;
                 }
             );
@@ -115,9 +114,10 @@ namespace DropnUp
 
         public void StopCurrent ()
         {
-            // Killing the coroutine skips the completion callback, so colours are not restored and
-            // isPlaying stays true, which blocks later Play calls.
+            // Killing the coroutine skips the completion callback, so colours are not restored;
+            // isPlaying is cleared here so later Play calls still flash.
             Timing.KillCoroutines(coroutineHandle);
+            isPlaying = false;
         }
 
         private void ScheduleNext ()

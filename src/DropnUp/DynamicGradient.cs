@@ -334,6 +334,8 @@ namespace DropnUp
             if (!Instance)
                 return;
 
+            // Only one transition runs: a running one is stopped before the new one starts.
+            Timing.KillCoroutines(Instance.backgroundTransitioner);
             Instance.backgroundTransitioner = Timing.RunCoroutine(_TransitionBackground(speed, startDelay, stopCondition));
         }
         private static IEnumerator<float> _TransitionBackground (float speed, float startDelay, Func<bool> stopCondition)

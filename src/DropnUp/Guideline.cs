@@ -86,10 +86,11 @@ namespace DropnUp {
 
             //Effect
             var scale = transform.localScale;
+            var shownX = scale.x;
             scale.x = 0;
-            // Once the shrink ends, Hide runs again with no duration and turns the renderer off.
-            // The scale stays at zero X, so Show with no duration would draw it flat.
-            InAnimator.Instance.Scale(gameObject, transitionDuration, scale, new global::System.Action(() => { Hide(); }));
+            // Once the shrink ends, Hide runs again with no duration and turns the renderer off,
+            // and the X scale goes back so a later Show grows it out to its width again.
+            InAnimator.Instance.Scale(gameObject, transitionDuration, scale, new global::System.Action(() => { Hide(); SetScaleX(shownX); }));
         }
 
         /// <summary>

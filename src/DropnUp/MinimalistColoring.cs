@@ -126,6 +126,12 @@ namespace DropnUp {
         }
 
         public void SetColor (Color color) {
+            // Before Start (the editor's Refresh, or a copy not yet started) the renderer is not
+            // fetched yet.
+            if (renderer == null) {
+                renderer = GetComponent<Renderer> ();
+            }
+
             // Bright colours (luminance above 0.3) are darkened slightly by the light preset; dark
             // ones use the dark preset, which defaults to +1 on every face.
             BrightnessChange change = Fennevo.Coloring.Luminance (color) > .3f ? lightBrightnessChange : darkBrightnessChange;

@@ -58,7 +58,9 @@ namespace DropnUp
 			{
 				float ratio = value / _volumeFactor;
 				_volumeFactor = value;
-				if (source != null) source.volume *= ratio;
+				// From a factor of 0 there is no volume left to rescale, so the track's volume times
+				// the new factor is set instead.
+				if (source != null) source.volume = float.IsInfinity(ratio) || float.IsNaN(ratio) ? CurrentMusic.volume * value : source.volume * ratio;
 			}
 		}
 		public static float TargetVolume => Instance.CurrentMusic.volume * Instance.VolumeFactor;
@@ -133,7 +135,7 @@ namespace DropnUp
 				Stop();
 				return;
 			}
-			if (source.clip != null && source.clip.Equals(music.clip))			
+			if (source.clip != null && source.clip.Equals(music.clip) && source.isPlaying)
 				return;
 
 			CurrentMusic = music;
