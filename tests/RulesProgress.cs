@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using DropnUp;
 using UnityEngine;
@@ -56,6 +57,23 @@ namespace Tests
 			player.Load();
 			var elapsed = Record.Exception(() => player.data.LastRewindReceivedTime);
 			Assert.Null(elapsed);
+
+			// Saved where dates read month first, loaded where they read day first.
+			var culture = CultureInfo.CurrentCulture;
+			var received = new DateTime(2024, 4, 5, 10, 30, 0);
+			try
+			{
+				CultureInfo.CurrentCulture = new CultureInfo("en-US");
+				player.data.LastRewindReceivedTime = received;
+				player.Save();
+				CultureInfo.CurrentCulture = new CultureInfo("en-GB");
+				player.Load();
+				Assert.Equal(received, player.data.LastRewindReceivedTime);
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 		}
 
 		[Fact]
@@ -76,6 +94,19 @@ namespace Tests
 			Assert.Equal(new[] { "Architect" }, completed);
 			// The player owns the piece named after the achievement.
 			Assert.True(Player.Instance.data.HasPiece("Architect"));
+		}
+
+		[Fact]
+		public void AQualifyingGameOnTheFirstDayStartsThePersistentStreakOncePerDay()
+		{
+			// A new player: the streak's last change is the player's creation, today.
+			using var world = new RulesWorld();
+			world.Add<AchievementsManager>("Achievements");
+			var persistent = Player.Instance.data.achievements.persistent;
+			EventManager.Trigger_OnGameCompleted(60, 8, 40f);
+			Assert.Equal(1, persistent.progress);
+			EventManager.Trigger_OnGameCompleted(70, 9, 45f);
+			Assert.Equal(1, persistent.progress);
 		}
 
 		[Theory]

@@ -102,6 +102,30 @@ namespace Tests
 			Assert.Contains("purchase_complete " + logged, printed);
 		}
 
+		[Fact]
+		public void AnInterstitialThatCannotShowAnswersFalseAndLeavesTheGameRunning()
+		{
+			using var world = new RulesWorld(config: new Dictionary<string, object> { ["ads_minGamesPlayed"] = 0 });
+			Player.Instance.data.hasSeenGDPR = true;
+			var ads = world.Add<AdsManager>("Ads", a => a.InterstitialMoment = AdMoment.GameOverEnter);
+			var answers = new List<bool>();
+			// Game over with no interstitial ready, then a show asked before the ads were
+			// initialised while no ad fills.
+			ads.OnGameOverEnter(answers.Add);
+			MobileAds.StandIn_FailLoads = true;
+			try
+			{
+				ads.ShowInterstitial(answers.Add);
+				world.Frames(0.1f);
+			}
+			finally
+			{
+				MobileAds.StandIn_FailLoads = false;
+			}
+			Assert.Equal(new[] { false, false }, answers);
+			Assert.Equal(1f, Time.timeScale);
+		}
+
 		private static bool notificationsListening;
 
 		[Theory]

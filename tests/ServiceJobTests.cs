@@ -109,6 +109,7 @@ namespace Tests
 			var start = output.Substring(0, output.IndexOf("> click Standard"));
 			Assert.Contains("[Ads] initialized", start);
 			Assert.Contains("[Ads] banner loaded npa=1", start);
+			Assert.Contains("[Ads] rewarded loaded npa=1", start);
 			Assert.Contains("[Ads] banner shown", output.Substring(0, output.IndexOf("[Analytics] level_end")));
 			// Asked once, at game over; the answer is applied to the ads' consent and to the next requests.
 			Assert.Single(System.Text.RegularExpressions.Regex.Matches(output, @"\[Dialog\] Your privacy"));
@@ -205,6 +206,32 @@ namespace Tests
 			Assert.Contains("[Store] purchase com.fennevo.dropnup.premium completed", purchase);
 			Assert.Contains("[Ads] banner destroyed", purchase);
 			Assert.Contains("[Analytics] purchase_complete item=Premium id=com.fennevo.dropnup.premium", purchase);
+		}
+
+		static void SignInAgainThenRewardedAd(InProcessGame game)
+		{
+			game.Do("wait 3");
+			var ads = DropnUp.AdsManager.Instance;
+			var outcomes = new List<string>();
+			// Sign-in reports back a second time; the ads are initialised again.
+			ads.OnSocialAuthCompleted(true);
+			game.Do("wait 1");
+			Console.WriteLine("[Test] rewarded asked");
+			ads.ShowRewardedAd(() => outcomes.Add("granted"), () => outcomes.Add("cancelled"));
+			// Later loads find no fill.
+			GoogleMobileAds.Api.MobileAds.StandIn_FailLoads = true;
+			game.Do("wait 6");
+			ads.LoadRewarded();
+			game.Do("wait 1");
+			Assert.Equal(new[] { "granted" }, outcomes);
+			Assert.Equal(1, DropnUp.Player.Instance.data.rewardedStats.completed);
+		}
+
+		[Fact]
+		public void ASecondSignInKeepsOneBannerAndOneRewardedOutcomeThatALaterFailedLoadLeavesAlone()
+		{
+			var output = InProcessGame.Run(HostRun.ReturningPlayer(), SignInAgainThenRewardedAd);
+			Assert.Contains("[Ads] banner destroyed", output.Substring(0, output.IndexOf("[Test] rewarded asked")));
 		}
 
 		static void RemoteBest(InProcessGame game)

@@ -30,6 +30,7 @@ namespace DropnUp
 
         private CoroutineHandle enlightenedHandle;
         private CoroutineHandle fastFuriousHandle;
+        private CoroutineHandle unlockedHideHandle;
 
         public Achievements Achievements => Player.Instance?.data.achievements;
 
@@ -89,8 +90,9 @@ namespace DropnUp
                 // Restart the streak if the last progress was made before yesterday
                 dateTime = dateTime.AddDays(-1);
                 // Compares calendar dates only, so a game finished any time the day before
-                // yesterday or earlier restarts the streak at 1.
-                if (dateTime.Date > Achievements.persistent.lastTimeChanged.Date)
+                // yesterday or earlier restarts the streak at 1; a streak not yet started starts
+                // with the first qualifying game, even on the day the player was created.
+                if (dateTime.Date > Achievements.persistent.lastTimeChanged.Date || Achievements.persistent.progress == 0)
                 {
                     Achievements.persistent.SetProgress(1);
                 }
@@ -143,9 +145,9 @@ namespace DropnUp
             // Each landed piece counts for exactly 60 seconds, so progress always equals the
             // pieces landed in the last minute.
             Achievements.fastFurious.ChangeProgress(1);
-            // This delayed call is not tied to a handle, so after ResetCounters zeroes the counter
-            // a pending call can still subtract.
-            Timing.CallDelayed(60, () => Achievements.fastFurious.ChangeProgress(-1));
+            // The delayed call ends with this game's board, so after ResetCounters zeroes the
+            // counter it cannot subtract the next game's pieces.
+            Timing.CallDelayed(60, () => Achievements.fastFurious.ChangeProgress(-1), Board.instance.gameObject);
         }
 
         private void OnPieceRewinded(RewindTracker piece)
@@ -179,9 +181,9 @@ namespace DropnUp
             unlockedIcon.material = Theme.instance.GetPiece(name).PreviewMaterial;
             unlockedIcon.material.EnableKeyword("_DYNAMICREFLECTION_ON");
 
-            // Each unlock schedules its own hide, so a second unlock inside the duration can be
-            // hidden early by the first call.
-            Timing.CallDelayed(unlockedUIDuration, () => HideAchievementUnlocked());
+            // A later unlock replaces the pending hide, so its popup shows for the full duration.
+            Timing.KillCoroutines(unlockedHideHandle);
+            unlockedHideHandle = Timing.CallDelayed(unlockedUIDuration, () => HideAchievementUnlocked());
         }
 
         public void HideAchievementUnlocked()

@@ -25,12 +25,12 @@ namespace DropnUp {
         private float minInterstitialInterval => RemoteConfig.GetFloat ("ads_interstitial_minInterval") * 60; // seconds
         private float minInterstitialSessionLength => RemoteConfig.GetFloat ("ads_interstitial_minSessionLength") * 60; // seconds
         /// <summary>
-        /// Every key getter reads only the Android entry of its PlatformKey.
+        /// Every key getter reads the iOS entry of its PlatformKey on iOS, else the Android entry.
         /// </summary>
-        public string AppKey => appKeys.Android;
-        public string BannerKey => bannerKeys.Android;
-        public string InterstitialKey => interstitialKeys.Android;
-        public string RewardedKey => rewardedKeys.Android;
+        public string AppKey => Application.platform == RuntimePlatform.IPhonePlayer ? appKeys.iOS : appKeys.Android;
+        public string BannerKey => Application.platform == RuntimePlatform.IPhonePlayer ? bannerKeys.iOS : bannerKeys.Android;
+        public string InterstitialKey => Application.platform == RuntimePlatform.IPhonePlayer ? interstitialKeys.iOS : interstitialKeys.Android;
+        public string RewardedKey => Application.platform == RuntimePlatform.IPhonePlayer ? rewardedKeys.iOS : rewardedKeys.Android;
         public bool IsShowingBanner { get; private set; }
         public bool HasBannerLoaded { get; private set; }
         public bool HasInterstitial => interstitial != null && interstitial.IsLoaded ();
@@ -168,11 +168,14 @@ namespace DropnUp {
         }
 
         public void OnGameOverEnter (Action<bool> onCompleted = null) {
-            // When an interstitial is shown, the callback is kept for OnInterstitialClosed; this
-            // branch never invokes onCompleted itself otherwise.
+            // When an interstitial is shown, the callback is kept for OnInterstitialClosed;
+            // otherwise it fires with false, as in the other moment handlers.
             if (WillShowInterstitial (AdMoment.GameOverEnter)) {
                 ShowInterstitial (onCompleted);
-            } else if (ShowAds) {
+                return;
+            }
+
+            if (ShowAds) {
                 if (!Player.Instance.data.hasSeenGDPR) {
                     // The consent dialog is delayed 1.5 seconds so it does not appear together
                     // with the game-over screen.
@@ -185,6 +188,8 @@ namespace DropnUp {
                     PrepareInterstitial ();
                 }
             }
+
+            onCompleted?.Invoke (false);
         }
 
         public void OnGameOverLeave (Action<bool> onCompleted = null) {
@@ -259,6 +264,8 @@ namespace DropnUp {
         //
 
         private void PrepareBanner () {
+            // A banner made before is destroyed, so its native view is not left behind.
+            banner?.Destroy ();
             banner = new BannerView (BannerKey, AdSize.SmartBanner, bannerPosition);
             banner.LoadAd (RequestAd ());
 
@@ -393,11 +400,13 @@ namespace DropnUp {
                 return;
             }
 
-            // If not yet initialised, initialisation starts and the call goes on without checking
-            // that an interstitial is loaded.
+            // If not yet initialised, initialisation starts; either way an interstitial that is not
+            // loaded yet answers false.
             if (!initialized) {
                 InitializeAds ();
-            } else if (!HasInterstitial) {
+            }
+
+            if (!HasInterstitial) {
                 onCompleted?.Invoke (false);
                 return;
             }
@@ -464,8 +473,8 @@ namespace DropnUp {
             EventManager.Trigger_OnAdClosed (AdType.Interstitial);
 
             if (Instance.autoCacheAds) {
-                // The same InterstitialAd object is reloaded for the next show.
-                interstitial.LoadAd (RequestAd ());
+                // An InterstitialAd shows once, so a new one is made and loaded for the next show.
+                PrepareInterstitial ();
             }
         }
 
@@ -486,6 +495,10 @@ namespace DropnUp {
 
         private void PrepareRewarded () {
             rewarded = RewardBasedVideoAd.Instance;
+            // The ad is one shared object, so handlers added by an earlier call are removed first.
+            rewarded.OnAdRewarded -= OnRewardCompleted;
+            rewarded.OnAdClosed -= OnRewardClosed;
+            rewarded.OnAdFailedToLoad -= OnRewardFailedToLoad;
             rewarded.OnAdRewarded += OnRewardCompleted;
             rewarded.OnAdClosed += OnRewardClosed;
             rewarded.OnAdFailedToLoad += OnRewardFailedToLoad;
@@ -501,7 +514,11 @@ namespace DropnUp {
             }
 
             AdRequest.Builder request = new AdRequest.Builder ();
-            // Unlike RequestAd, this request carries no consent extras or test devices.
+            // Unlike RequestAd, this request carries no mediation extras or test devices; without
+            // accepted consent it still asks for non-personalised ads.
+            if (!Player.Instance.data.acceptedGDPR) {
+                request.AddExtra ("npa", "1");
+            }
             AdRequest adRequest = request.Build ();
             rewarded.LoadAd (adRequest, RewardedKey);
             // Real time is used because timeScale can be 0 while ads play.
@@ -554,6 +571,10 @@ namespace DropnUp {
                     OnRewardCancelled?.Invoke ();
                 }
 
+                // The pair is used once, so a later load failure does not run it again.
+                OnRewardGranted = null;
+                OnRewardCancelled = null;
+
                 LoadRewarded ();
                 EventManager.Trigger_OnAdClosed (AdType.Rewarded);
                 hasCompletedReward = false;
@@ -561,8 +582,10 @@ namespace DropnUp {
         }
 
         private void OnRewardFailedToLoad (object sender, AdFailedToLoadEventArgs args) {
-            // A load failure counts as cancelling any pending rewarded request.
+            // A load failure counts as cancelling any pending rewarded request, which then ends.
             OnRewardCancelled?.Invoke ();
+            OnRewardGranted = null;
+            OnRewardCancelled = null;
 
             if (autoManageStats && Player.Instance != null) {
                 Player.Instance.data.rewardedStats.unavailable++;

@@ -136,7 +136,7 @@ namespace DropnUp {
             FirebaseAnalytics.SetUserProperty("themes_owned", $"{Player.obtainedPieces.Count}");
             FirebaseAnalytics.SetUserProperty("total_extralives_used", $"{Player.rewardedExtraLivesReceived}");
             FirebaseAnalytics.SetUserProperty("total_perfect_lines", $"{Player.perfectLines}");
-            FirebaseAnalytics.SetUserProperty("total_rewind_refills", $"{Player.totalRewindsUsed}");
+            FirebaseAnalytics.SetUserProperty("total_rewind_refills", $"{Player.rewardedRewindRefillsReceived}");
             FirebaseAnalytics.SetUserProperty("total_rewinds_used", $"{Player.totalRewindsUsed}");
             FirebaseAnalytics.SetUserProperty("total_sessions_played", $"{Player.sessionsPlayed}");
             FirebaseAnalytics.SetUserProperty("total_time_played", $"{Player.inGameTime.total}");

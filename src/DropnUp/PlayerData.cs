@@ -1,6 +1,7 @@
 using CodeStage.AntiCheat.ObscuredTypes;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 namespace DropnUp {
@@ -76,12 +77,12 @@ namespace DropnUp {
         /// </summary>
         public DateTime LastRewindReceivedTime {
             get {
-                // Parsed with the current culture, the same as ToString; saved text from a
-                // different locale may fail to parse.
-                return DateTime.Parse(_lastRewindReceivedTime);
+                // Written and parsed with the invariant culture, so the saved text reads the same
+                // whatever the device's locale.
+                return DateTime.Parse(_lastRewindReceivedTime, CultureInfo.InvariantCulture);
             }
             set {
-                _lastRewindReceivedTime = value.ToString();
+                _lastRewindReceivedTime = value.ToString(CultureInfo.InvariantCulture);
             }
         }
 
@@ -226,7 +227,7 @@ namespace DropnUp {
             rewinds = 0;
             totalRewindsUsed = 0;
             hasPowerUps = false;
-            _lastRewindReceivedTime = DateTime.Now.ToString();
+            _lastRewindReceivedTime = DateTime.Now.ToString(CultureInfo.InvariantCulture);
             #endregion
 
             // In-game stuff.

@@ -37,7 +37,7 @@ namespace DropnUp
             TwoWeeks = 2 * OneWeek,
             OneMonth = 4 * OneWeek,
             TwoMonths = 2 * OneMonth,
-            ThreeMonths = 10 * OneWeek,
+            ThreeMonths = 3 * OneMonth,
             SixMonths = 2 * ThreeMonths,
             OneYear = 2 * SixMonths,
             Custom = 999999
