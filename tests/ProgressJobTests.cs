@@ -116,6 +116,13 @@ namespace Tests
 			var end = output.Split("> screen")[^1];
 			Assert.Contains("Next Rank Goal: 30", end);
 			Assert.Contains("Next Rank: Warming Up", end);
+
+			// The tutorial, then blocks dropped fast: the bar appears after the score has passed 15,
+			// and the rank still rises.
+			output = HostRun.Run(HostRun.NewDataFolder(), new[] { "wait 4.4333", "press Release", "wait 6.5833", "press Release",
+				"wait 6.5", "press Release", "wait 5", "press Release", "wait 2" }.Concat(Drops(40, 0.3)).Concat(new[] { "wait 8", "quit" }).ToArray());
+			Assert.Contains("[Analytics] tutorial_complete", output);
+			Assert.Contains("[Analytics] rank_apprentice", output);
 		}
 
 		[Fact]

@@ -78,7 +78,7 @@ namespace Host
 			menu.canvas = new[] { canvas };
 			menu.fadeInOutCanvas = fade;
 			menu.fadeInOutObjects.Add(play.GetComponent<MeshRenderer>());
-			// Background stays out of menu.buttons: System hides this menu once on load, which would disable it for good.
+			menu.buttons.Add(background);
 			menu.toggles.Add(music);
 			menu.toggles.Add(sound);
 			// The first-run tip shows where the social buttons sit.

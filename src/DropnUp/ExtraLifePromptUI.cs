@@ -98,12 +98,18 @@ namespace DropnUp
                 pointsLeftText.gameObject.SetActive(true);
                 pointsLeftText.GetComponent<LocalizationParamsManager>().SetParameterValue(
                     "points_left",
-                    almostHighscore ? $"{highscore - score + 1}" : $"{RanksManager.NextRank.goal - score + 1}",
+                    almostHighscore ? $"{highscore - score + 1}" : $"{RanksManager.NextRank.goal - score}",
                     true
                 );
                 // Fast forward is hidden while the player is close to a milestone, so the full
                 // countdown runs.
                 fastForwardButton.SetActive(false);
+            }
+            else
+            {
+                almostThereText.gameObject.SetActive(false);
+                pointsLeftText.gameObject.SetActive(false);
+                fastForwardButton.SetActive(true);
             }
 
             foreach (var anim in GetComponentsInChildren<Animator>())

@@ -72,6 +72,7 @@ namespace DropnUp
 
         void OnGameStarted()
         {
+            releaseStarted = false;
             // The pre-game scene has to finish loading before the indicator and PreGameMenu it
             // provides can be used.
             SceneManager.LoadSceneAsync("Pre-Game Menu", LoadSceneMode.Additive).completed += (async) => {

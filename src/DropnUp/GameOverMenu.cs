@@ -233,7 +233,7 @@ namespace DropnUp {
 				Music.Instance.source.UnPause();
 				Music.Restart(1f);
 			}else
-				Music.Instance.VolumeFactor = Instance.volumeFactor;
+				Music.Instance.VolumeFactor = 1f;
 
 			// Pauses and clears both score particle systems, so nothing keeps playing while the
 			// menu closes.

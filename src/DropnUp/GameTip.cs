@@ -209,11 +209,11 @@ namespace DropnUp
                 {
                     Instance.gameObject.SetY(position);
                 }
-                else if (Board.instance.LinesDescended > 1)
+                else if (Board.instance != null && Board.instance.LinesDescended > 1)
                 {
                     Instance.gameObject.SetY(Instance.positionAfterBoardDescends);
                 }
-                else if (Board.instance.LinesDescended > 0)
+                else if (Board.instance != null && Board.instance.LinesDescended > 0)
                 {
                     // After one descended line, the tip moves by half the gap between its current
                     // depth and the descended depth.

@@ -96,6 +96,14 @@ namespace DropnUp
             IsShowing = true;
             fadeInOutCanvas.interactable = true;
 
+            // Gives back what Hide turned off, so a menu revealed again is usable.
+            foreach(var b in buttons)
+                if(b != null) b.enabled = true;
+            foreach(var t in toggles)
+                if(t != null) t.enabled = true;
+            foreach(var o in instantlyHideObjects)
+                if(o != null) o.SetActive(true);
+
             if(forceAnimation || animateOnReveal)
             {
                 // Only the latest set of fades is kept, so CancelReveal stops just those.
@@ -166,8 +174,7 @@ namespace DropnUp
 
         public void Close(bool animate = true)
         {
-            // Hide always runs with animations allowed, whatever animate says.
-            Hide();
+            Hide(animate);
             isClosing = true;
             closeHandle = Timing.CallDelayed(unloadDelay, () =>
             {

@@ -326,9 +326,8 @@ namespace DropnUp
             Renderer.SetPropertyBlock(materialProps);
             __transitionHandle = Timing.CallDelayed(duration, () =>
             {
-                // The reset is only written to the block, which is applied at the next
-                // SetPropertyBlock call.
                 materialProps.SetFloat(ID_TRANSITION, 0);
+                Renderer.SetPropertyBlock(materialProps);
             });
         }
         #endregion

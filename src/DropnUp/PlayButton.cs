@@ -51,8 +51,9 @@ namespace DropnUp
 
 		public void PerformClick()
 		{
-			// Stops repeated clicks from starting a second game.
-			if(Game.Instance.started) {
+			// Stops repeated clicks from starting a second game; the menu stops showing at the
+			// first one, before the delayed start.
+			if(Game.Instance.started || !MainMenu.Instance.IsShowing) {
 				return;
 			}
 

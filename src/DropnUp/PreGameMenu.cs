@@ -141,6 +141,7 @@ namespace DropnUp
                 // A reused instance skips Start, so visibility, the background transition and the
                 // release subscription are restored by hand here.
                 Instance.fadeInOutCanvas.alpha = 1f;
+                Instance.enableBackgroundTransition = true;
                 Instance.OnShow();
                 Instance.OnEnable();
             }

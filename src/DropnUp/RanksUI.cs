@@ -202,8 +202,8 @@ namespace DropnUp
                 if (progress >= spotlightsMinProgress && previousProgress < spotlightsMinProgress)
                     SFX.OnNearNextRank();
 
-                // Exact equality, so a score must land on the goal to rank up.
-                if (progress == 1)
+                // A score that lands on the goal or passes it ranks up.
+                if (progress >= 1)
                 {
                     isRankingUp = true;
                     // The reached goal becomes the base for the next bar.
@@ -283,7 +283,7 @@ namespace DropnUp
 
             for (var i = 0; i < Math.Abs(change); i += GamePieceSettings.Instance.scorePerBlock)
             {
-                current += change < 0 ? Mathf.Max(change, -GamePieceSettings.Instance.scorePerBlock) : Mathf.Min(change, GamePieceSettings.Instance.scorePerBlock);
+                current += change < 0 ? Mathf.Max(to - current, -GamePieceSettings.Instance.scorePerBlock) : Mathf.Min(to - current, GamePieceSettings.Instance.scorePerBlock);
                 UpdateUI(current);
                 // Resets scale so repeated close-up animations do not accumulate.
                 ScoreComponent.transform.localScale = IsShowingRanksUI ? _progressScale : _simpleScoreUIScale;

@@ -109,17 +109,17 @@ namespace DropnUp
                     ++Player.Instance.data.rewardedRewindRefillsReceived;
                     StartRefillAnimation();
                 }
-                else if (Reached(refillParticlesStartDelay))
+                if (Reached(refillParticlesStartDelay))
                 {
                     refillParticles.Play();
                     RewindPowerup.Instance.Refill();
                     RewindPowerup.Instance.ShowSpotlights();
                 }
-                else if (Reached(refillParticlesStartDelay + spotlightsDuration))
+                if (Reached(refillParticlesStartDelay + spotlightsDuration))
                 {
                     RewindPowerup.Instance.HideSpotlights();
                 }
-                else if (Reached(refillAnimationDuration))
+                if (Reached(refillAnimationDuration))
                 {
                     OnRefillAnimationEnd();
                     rewardGranted = false;

@@ -105,6 +105,7 @@ namespace DropnUp
             ApplyParticles(HighscoreParticles.Instance.particles, 1 / highscoreParticlesMultiplier);
 
             if(wasPlayingRain) Rain.Instance.Play(true);
+            wasPlayingRain = false;
 
             Board3DViewer.Instance.SetEnabled(true);
             MoveTitle(titleOriginalY);
