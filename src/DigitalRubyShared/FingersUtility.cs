@@ -105,8 +105,9 @@ namespace DigitalRubyShared
         public static void DrawLine(this UnityEngine.UI.Image img, Vector2 pointA, Vector2 pointB, Color color, float width)
         {
             RectTransform trans = img.rectTransform;
-            // The colour goes onto the image's material rather than onto Image.color.
-            img.material.color = color;
+            // The colour goes onto Image.color, so a material shared with other images keeps its
+            // own.
+            img.color = color;
 
             Vector2 difference = pointB - pointA;
             // Atan2 gives the angle of the segment in degrees, counter-clockwise from the positive

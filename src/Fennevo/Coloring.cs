@@ -115,20 +115,20 @@ namespace Fennevo
             // colour's own hue.
             float allHue = complementary ? GetComplementaryHue(baseColor) : hue;
             // A zero hueChange leaves the hue as it is; otherwise the change is added and the sum
-            // wrapped into 0–360 by Mathf.Repeat.
+            // wrapped into 0–1 by Mathf.Repeat.
             if (hueChange != 0)
             {
-                allHue = Mathf.Repeat(allHue + hueChange, 360f);
+                allHue = Mathf.Repeat(allHue + hueChange, 1f);
             }
-            // Each change moves the value toward 1 by that fraction of the remaining gap:
-            // saturation 0.4 with a change of 0.5 gives 0.4 + 0.6 × 0.5 = 0.7, and with a change
-            // of −0.5 gives 0.1.
-            saturation += (saturation < 0 ? saturation : 1f - saturation) * saturationChange;
-            brightness += (brightness < 0 ? brightness : 1f - brightness) * brightnessChange;
-            // A change of exactly 1 sets the value to 1 and a change of exactly −1 sets it to −1,
+            // A positive change moves the value toward 1 by that fraction of the remaining gap and
+            // a negative one toward 0 by that fraction of the value: saturation 0.4 with a change
+            // of 0.5 gives 0.4 + 0.6 × 0.5 = 0.7, and with a change of −0.5 gives 0.2.
+            saturation += (saturationChange < 0 ? saturation : 1f - saturation) * saturationChange;
+            brightness += (brightnessChange < 0 ? brightness : 1f - brightness) * brightnessChange;
+            // A change of exactly 1 sets the value to 1 and a change of exactly −1 sets it to 0,
             // overriding the scaled result above.
-            saturation = saturationChange == 1f ? 1f : saturationChange == -1f ? -1f : saturation;
-            brightness = brightnessChange == 1f ? 1f : brightnessChange == -1f ? -1f : brightness;
+            saturation = saturationChange == 1f ? 1f : saturationChange == -1f ? 0f : saturation;
+            brightness = brightnessChange == 1f ? 1f : brightnessChange == -1f ? 0f : brightness;
             return UnityEngine.Color.HSVToRGB(allHue, saturation, brightness);
         }
 

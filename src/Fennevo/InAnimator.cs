@@ -282,8 +282,8 @@ namespace Fennevo
             }
 
             float startVolume = target.volume;
-            // Play restarts the clip, so the fade-out is heard from the beginning.
-            target.Play();
+            // UnPause lets a paused source be heard fading out; a playing one goes on where it is.
+            target.UnPause();
             return Timing.RunCoroutine(_Transition(
                 (float progress) => { target.volume = Mathf.Lerp(startVolume, 0, progress); },
                 target.gameObject, duration, () =>

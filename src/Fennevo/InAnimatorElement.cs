@@ -40,6 +40,8 @@ namespace Fennevo
         /// </summary>
         float originalValue;
 
+        CoroutineHandle delayedTransition;
+
         bool HasTargetValue => !type.Equals(AnimationType.FadeOut) && !type.Equals(AnimationType.FadeInOut);
         public bool IsFade => type.Equals(AnimationType.FadeIn) || type.Equals(AnimationType.FadeOut) || type.Equals(AnimationType.FadeInOut);
         public bool IsCloseUp => type.Equals(AnimationType.CloseUp);
@@ -48,18 +50,19 @@ namespace Fennevo
         {
             Initialize();
       
-            // With no delay the transition starts at once; otherwise CallDelayed is not tied to
-            // this object, so it can still fire after a disable.
+            // With no delay the transition starts at once; otherwise it starts after the delay,
+            // unless the object is disabled or destroyed before then.
             if (delay == 0)
             {
                 Transition();
                 return;
             }
-            Timing.CallDelayed(delay, () => Transition());
+            delayedTransition = Timing.CallDelayed(delay, () => Transition());
         }
 
         void OnDisable()
         {
+            Timing.KillCoroutines(delayedTransition);
             Reset();
         }
 

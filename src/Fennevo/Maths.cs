@@ -34,9 +34,9 @@ namespace Fennevo
 
         public static float SmoothStopCubic(float value)
         {
-            // Not the cubic mirror of SmoothStartCubic: 1 gives 1, but 0.5 gives 0.875 and 0.9
-            // gives about 1.071.
-            return 2 * value - value * value * value;
+            // The cubic mirror of SmoothStartCubic: 0.5 gives 0.875 and 0.9 gives 0.999. Stays
+            // within 0 to 1 for input between 0 and 1.
+            return 1 - (1 - value) * (1 - value) * (1 - value);
         }
 
 
@@ -73,9 +73,10 @@ namespace Fennevo
         public static float Loop(float value, float change, float min = 0f, float max = 1f)
         {
             float newValue = value + change;
-            // Above max it retries with change reduced by max, and below min it clamps to min.
-            // Example: 0.8 + 0.5 retries with -0.5 and gives 0.3.
-            return newValue <= max ? Mathf.Max(min, newValue) : Loop(value, change - max, min, max);
+            // Above max it retries with change reduced by the width of the range, and below min
+            // with change increased by it. Example: 0.8 + 0.5 retries with -0.5 and gives 0.3, and
+            // 0.1 - 0.3 retries with 0.7 and gives 0.8.
+            return newValue > max ? Loop(value, change - (max - min), min, max) : newValue < min ? Loop(value, change + (max - min), min, max) : newValue;
         }
     }
 

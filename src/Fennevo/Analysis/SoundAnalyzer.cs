@@ -78,8 +78,8 @@ namespace Fennevo.Analysis
             while (gameObject != null)
             {
                 UpdateStats();
-                // high only grows and starts at 0, so in dB mode readings below 0 dB never raise
-                // it.
+                // high only grows and starts below any reading, so the first reading sets it, in
+                // dB mode too where readings go below 0.
                 high = Mathf.Max(high, Current);
 
                 if (view)
@@ -99,7 +99,7 @@ namespace Fennevo.Analysis
             samples = new float[sampleCount];
             spectrum = new float[sampleCount];
             fSample = AudioSettings.outputSampleRate;
-            high = 0f;
+            high = float.MinValue;
         }
 
         void UpdateStats()

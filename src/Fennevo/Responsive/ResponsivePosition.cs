@@ -85,7 +85,15 @@ namespace Fennevo.Responsive
 
         void Reset()
         {
-            transform.localPosition = basePosition;
+            // Written back the way Awake read it: as an anchored position on a RectTransform.
+            if (isRectTransform)
+            {
+                rectTransform.anchoredPosition = basePosition;
+            }
+            else
+            {
+                transform.localPosition = basePosition;
+            }
         }
     }
 }

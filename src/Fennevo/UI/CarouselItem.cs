@@ -57,7 +57,7 @@ namespace Fennevo.UI
         #endregion
 
         protected float mouseDownX;
-        protected float lastX;
+        protected float lastX = float.NaN;
         protected float centerDistance;
         
         protected void Start() 
@@ -74,8 +74,8 @@ namespace Fennevo.UI
 
         protected void Update()
         {   
-            // Scale and selection are only recomputed when the item has moved horizontally since
-            // the last frame.
+            // Scale and selection are only recomputed on the first frame and when the item has
+            // moved horizontally since the last frame; lastX starts as NaN, which equals no x.
             if (lastX == transform.position.x) {
                 return;
             }

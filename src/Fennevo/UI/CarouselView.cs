@@ -142,9 +142,9 @@ namespace Fennevo.UI
         {
             UpdateReferences();
             UpdateViewBounds();
-            // After one second, a synthetic interaction end sets slideToCurrentItem so the view
-            // snaps to its current item once at start.
-            Timing.CallDelayed(1, OnInteractionEnd);
+            // After one second, slideToCurrentItem is set so the view snaps to its current item
+            // once at start.
+            Timing.CallDelayed(1, () => slideToCurrentItem = true);
         }
 
         protected void UpdateReferences()
@@ -344,9 +344,9 @@ namespace Fennevo.UI
 
         private bool IsInteractionEnding()
         {
-            if (Input.GetMouseButtonUp(0)) return true;
-            // The touch end is only accepted while pressed, so a touch that began outside the view
-            // does not trigger an end.
+            if (Input.GetMouseButtonUp(0) && pressed) return true;
+            // The end is only accepted while pressed, so a press that began outside the view does
+            // not trigger an end.
             return Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Ended && pressed;
         }
 

@@ -12,19 +12,19 @@ namespace Fennevo.UI
             public Vector2 position;
             public GestureRecognizerState state;
             public string interactionObjectName;
+            public Collider testedObject;
         }
 
         static Cache cache;
         /// <summary>
-        /// Caches the last focus point so many listeners testing the same touch share one raycast
-        /// result.
+        /// Caches the last focus point and the collider tested there, so a listener that tests the
+        /// same touch again reuses its raycast result.
         /// </summary>
         public static bool IsInteractingWithObject(GestureRecognizer gesture, Collider obj, Camera camera, float maxDistance = 20)
         {
-            if (cache.position.x == gesture.FocusX && cache.position.y == gesture.FocusY)
+            if (cache.position.x == gesture.FocusX && cache.position.y == gesture.FocusY && cache.testedObject == obj)
             {
-                // Cache hits compare by object name, so different objects with the same name all
-                // count as hit.
+                // The cached name is this object's when its own raycast hit, else null.
                 return obj.name.Equals(cache.interactionObjectName);
             }
 
@@ -36,6 +36,7 @@ namespace Fennevo.UI
 
             cache.position = new Vector2(gesture.FocusX, gesture.FocusY);
             cache.state = gesture.State;
+            cache.testedObject = obj;
 
             if (hit.collider != null)
             {
