@@ -28,6 +28,7 @@ public class Fireworks : MonoBehaviour
 
 	private Vector3 screenStart;
 	private Vector3 screenEnd;
+	private CoroutineHandle emitHandle;
 	
 	private void Awake()
 	{
@@ -64,7 +65,7 @@ public class Fireworks : MonoBehaviour
 		}
 
 		// Each emit schedules the next one, so the chain stops only once IsPlaying is false.
-		Timing.CallDelayed(Random.Range(intervalRange.x, intervalRange.y), Emit);
+		emitHandle = Timing.CallDelayed(Random.Range(intervalRange.x, intervalRange.y), Emit);
 	}
 
 	public static bool IsPlaying()
@@ -76,6 +77,8 @@ public class Fireworks : MonoBehaviour
 	{
 		if (Instance == null) return;
 		Instance.particles.Play();
+		// A chain still pending from an earlier Play is replaced, not run beside the new one.
+		Timing.KillCoroutines(Instance.emitHandle);
 		// Play does nothing without an instance, but IsPlaying and Stop need one to exist.
 		Instance.Emit();
 	}

@@ -397,7 +397,7 @@ public class GamePiece : BaseBehaviour
                 // wait the full loose time again.
                 if (collisionPiece.IsLoose && Settings.resetTimeLooseEveryCollision) collisionPiece.timeLoose = 0;
             
-                else if (collisionPiece.IsFixed && !collisionPiece.hasSpecialFeatures && !collisionPiece.isPreBuiltStatic)
+                else if (collisionPiece.IsFixed && !collisionPiece.hasSpecialFeatures && !collisionPiece.isPreBuiltStatic && collisionPiece.Rigidbody != null)
                 {
                     collisionPiece.Loose();
 
@@ -620,7 +620,8 @@ public class GamePiece : BaseBehaviour
 
     void ScheduleComponentCleanup()
     {
-        // Cleanup runs on the next piece release, and nothing unsubscribes it here after it runs.
+        // Cleanup runs on the next piece release; a piece fixed again is subscribed only once.
+        EventManager.Instance.OnPieceReleased -= CleanupComponents;
         EventManager.Instance.OnPieceReleased += CleanupComponents;
     }
 
@@ -629,6 +630,7 @@ public class GamePiece : BaseBehaviour
         // A piece that got loose again keeps its components.
         if (!IsFixed) return;
         
+        CancelComponentCleanup();
         Destroy(rewindTracker);
         Destroy(Rigidbody);
         Destroy(shockwaveEmitter);

@@ -14,7 +14,7 @@ using UnityEngine.Events;
 public class OnClickListener : BaseBehaviour {
   [FoldoutGroup("Button")]
   [Tooltip("If set, the component will also verify clicks raycasting the touch. (This is not required in most cases)")]
-  public readonly bool verifyTouch = true;
+  public bool verifyTouch = true;
   [FoldoutGroup("Button")]
   [Tooltip("The minimum interval of time to handle clicks. After receiving one, will ignore the subsequent ones received during this amount of time.")]
   public float minClickInterval = 0.3f;

@@ -13,7 +13,7 @@ using UnityEngine.Events;
 public class OnMouseUpListener : BaseBehaviour {
   [FoldoutGroup("Button")]
   [Tooltip("If set, the component will also verify clicks raycasting the touch. (This is not required in most cases)")]
-  public readonly bool verifyTouch = true;
+  public bool verifyTouch = true;
   [FoldoutGroup("Button")]
   [Tooltip("The maximum X allowed to move since start to end of touch, to count as click instead of drag")]
   [SuffixLabel("Canvas Units")]
@@ -33,6 +33,9 @@ public class OnMouseUpListener : BaseBehaviour {
   }
 
   protected void OnMouseUp() {
+    // A release forwarded without a press of its own (from another listener, or a second time)
+    // is not a click.
+    if (!clicked) return;
     clicked = false;
     if (
         Mathf.Abs(Input.mousePosition.x - startPosition.x) < clickThreshold

@@ -25,7 +25,7 @@ public class SkyParticles : MonoBehaviour
 
     public void Play(bool withAudio = true)
     {
-        if (audioSource != null && !audioSource.isPlaying)
+        if (withAudio && audioSource != null && !audioSource.isPlaying)
             PlayAudio();
 
         // If it is already looping there is nothing to do; if it is playing but not looping, Stop

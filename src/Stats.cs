@@ -41,15 +41,14 @@ public class Stat
     public float highest = 0;   // Highest increment of the stat
     public float average = 0;   // Average of all the increments of the stat
 
-    private int valuesCount = 0;
+    [SerializeField] private int valuesCount = 0;
 
     /// <summary>
     /// Calls this every time the stat goes up.
     /// </summary>
     public void OnNewValue(float value)
     {
-        // The counter is private and never serialized, so after deserialization the next value
-        // reseeds every field.
+        // The counter is saved with the stat, so a loaded stat keeps counting from its values.
         valuesCount++;
 
         // Validation for the first values

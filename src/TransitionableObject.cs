@@ -31,7 +31,8 @@ public class TransitionableObject : MonoBehaviour {
 
   public float Opacity {
     get {
-      return Renderer.material.GetFloat(ID_OPACITY);
+      // The block holds what the setter wrote; until then the shared material's value shows.
+      return materialProps.HasFloat(ID_OPACITY) ? materialProps.GetFloat(ID_OPACITY) : Renderer.sharedMaterial.GetFloat(ID_OPACITY);
     }
     set {
       materialProps.SetFloat(ID_OPACITY, value);
@@ -59,6 +60,7 @@ public class TransitionableObject : MonoBehaviour {
     Renderer.SetPropertyBlock(materialProps);
     __transitionHandle = Timing.CallDelayed(duration, () => {
       materialProps.SetFloat(ID_TRANSITION, 0);
+      Renderer.SetPropertyBlock(materialProps);
     });
   }
 

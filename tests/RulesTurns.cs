@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The rules of the rewind unlock and of the tutorial's steps, in the game's own scenes in this process.</summary>
+	/// <summary>The rules of the rewind unlock, of the tutorial's steps and of a landing piece's collisions, in the game's own scenes in this process.</summary>
 	[Collection("Engine")]
 	public class RulesTurns
 	{
@@ -78,6 +78,26 @@ namespace Tests
 				"tutorial_step4_complete attemps=0",    // a triple anywhere above line 1
 			}, judged);
 			Assert.Contains("[Analytics] tutorial_complete", output);
+		}
+
+		/// <summary>Pieces that set fixed ones loose for half a second after they land, dropped onto each other.</summary>
+		static void DropWithDynamicCollisions(InProcessGame game)
+		{
+			game.Do("wait 4", "click Play", "wait 9");
+			GamePieceSettings.Instance.dynamicCollisionDuration = 0.5f;
+			for (int i = 0; i < 6; i++)
+			{
+				game.Do("press Release", "wait 3");
+			}
+		}
+
+		[Fact]
+		public void ALandingPieceLeavesAFixedPieceWithoutPhysicsInPlace()
+		{
+			var data = HostRun.ReturningPlayer();
+			HostRun.EditSave(data, player => player["tipsSeen"] = new JsonArray(2, 3));
+			var output = InProcessGame.Run(data, DropWithDynamicCollisions);
+			Assert.DoesNotContain("Exception", output);
 		}
 	}
 }

@@ -141,6 +141,8 @@ namespace UnityEngine
 		internal readonly ShaderProperties properties = new ShaderProperties();
 
 		public void SetFloat(int nameID, float value) => properties.floats[nameID] = value;
+		public float GetFloat(int nameID) => properties.GetFloat(nameID);
+		public bool HasFloat(int nameID) => properties.floats.ContainsKey(nameID);
 		public void SetColor(string name, Color value) => properties.colors[Shader.PropertyToID(name)] = value;
 		public void SetVector(int nameID, Vector4 value) => properties.vectors[nameID] = value;
 		public void SetTexture(int nameID, Texture value) => properties.textures[nameID] = value;
