@@ -89,6 +89,8 @@ namespace Tests
 		public void GameOverCornerOffersRemoveAdsRightAfterAnInterstitialElseShare(string situation, bool removeAds, bool spotlights)
 		{
 			using var world = new RulesWorld(config: new Dictionary<string, object> { ["ads_interstitial_minSessionLength"] = 0 });
+			// The session has begun: a recent interstitial counts only once game time is past the session length.
+			world.Frames(0.1f);
 			Player.Instance.data.hasRemovedAds = situation.EndsWith("ads removed");
 			Board.instance = world.Sleeping<Board>();
 			Board.instance.isNewHighscore = situation == "new highscore";
