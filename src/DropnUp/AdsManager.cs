@@ -27,10 +27,10 @@ namespace DropnUp {
         /// <summary>
         /// Every key getter reads the iOS entry of its PlatformKey on iOS, else the Android entry.
         /// </summary>
-        public string AppKey => Application.platform == RuntimePlatform.IPhonePlayer ? appKeys.iOS : appKeys.Android;
-        public string BannerKey => Application.platform == RuntimePlatform.IPhonePlayer ? bannerKeys.iOS : bannerKeys.Android;
-        public string InterstitialKey => Application.platform == RuntimePlatform.IPhonePlayer ? interstitialKeys.iOS : interstitialKeys.Android;
-        public string RewardedKey => Application.platform == RuntimePlatform.IPhonePlayer ? rewardedKeys.iOS : rewardedKeys.Android;
+        public string AppKey => appKeys.Current;
+        public string BannerKey => bannerKeys.Current;
+        public string InterstitialKey => interstitialKeys.Current;
+        public string RewardedKey => rewardedKeys.Current;
         public bool IsShowingBanner { get; private set; }
         public bool HasBannerLoaded { get; private set; }
         public bool HasInterstitial => interstitial != null && interstitial.IsLoaded ();
@@ -128,6 +128,7 @@ namespace DropnUp {
         [Serializable]
         public struct PlatformKey {
             public string Android, iOS;
+            public string Current => Application.platform == RuntimePlatform.IPhonePlayer ? iOS : Android;
         }
 
 
