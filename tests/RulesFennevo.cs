@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The Fennevo and Fingers tools under jobs 3, 15, 21 and 22: colouring, easing and wrapping, fades, touches, the carousel.</summary>
+	/// <summary>The Fennevo and Fingers tools under jobs 3, 15, 21 and 22: colouring, easing, fades, touches, the carousel.</summary>
 	[Collection("Engine")]
 	public class RulesFennevo
 	{
@@ -29,20 +29,6 @@ namespace Tests
 
 			coloring.ApplyColor(new Color(0.8f, 0.8f, 0.8f), false, 0f, 0f, -1f);
 			Assert.Equal(Color.black, coloring.GetColor());
-		}
-
-		[Fact]
-		public void ANegativeHueChangeWrapsTheSkyAroundTheColourWheel()
-		{
-			using var world = new RulesWorld();
-			RenderSettings.skybox = new Material((Shader)null);
-			DynamicGradient.Instance = null;
-			var gradient = world.Add<DynamicGradient>("Gradient");
-			world.Frames(0.02f);
-			gradient.topColor = Color.HSVToRGB(0.1f, 0.15f, 0.85f);
-
-			DynamicGradient.Change(-0.2f);
-			Assert.Equal(0.9f, gradient.HueTop, 2);
 		}
 
 		[Fact]

@@ -56,6 +56,10 @@ namespace Tests
 			gradient.topColor = Color.HSVToRGB(0.99f, 0.15f, 0.85f);
 			DynamicGradient.Change(0.023f);
 			Assert.Equal(0.013f, gradient.HueTop, 2);
+			// A negative change wraps below 0 too.
+			gradient.topColor = Color.HSVToRGB(0.1f, 0.15f, 0.85f);
+			DynamicGradient.Change(-0.2f);
+			Assert.Equal(0.9f, gradient.HueTop, 2);
 
 			DynamicGradient.ChangeIntensity(0.5f);
 			Assert.Equal(1.5f, gradient.intensity);
