@@ -215,7 +215,7 @@ namespace DropnUp
 
 					piece.particles.Clear();
 					// Refills at once to maxParticles so the rescaled effect shows straight away.
-					piece.particles.Emit((int)main.maxParticles);
+					piece.particles.Emit(main.maxParticles);
 				}
 			}
 		}

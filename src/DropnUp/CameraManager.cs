@@ -197,7 +197,7 @@ namespace DropnUp {
                 // exact final values.
                 factor = elapsed / duration;
                 if (orthographicSize) {
-                    targetCam.orthographicSize = Mathf.Lerp(startOrthographicSize, (float)OrthographicSize, factor);
+                    targetCam.orthographicSize = Mathf.Lerp(startOrthographicSize, OrthographicSize, factor);
                 }
                 if (position) {
                     targetCam.transform.position = Vector3.Lerp(startPosition, originalPosition, factor);

@@ -325,7 +325,7 @@ namespace DropnUp {
                 new Parameter("currency", product.metadata.isoCurrencyCode),
                 new Parameter("price", (double)(float)product.metadata.localizedPrice),
                 new Parameter("balance", balance),
-                new Parameter("level", (long)Player.gamesPlayed),
+                new Parameter("level", Player.gamesPlayed),
                 new Parameter("transaction_id", product.transactionID),
                 new Parameter("country", LocalizationManager.CurrentLanguageCode.ToUpperInvariant())
             );
