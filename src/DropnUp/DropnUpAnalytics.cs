@@ -143,7 +143,7 @@ namespace DropnUp {
 
             // FPS and game resolution are sent only when a ViewportManager exists.
             if(ViewportManager.Instance != null) {
-                FirebaseAnalytics.SetUserProperty("game_resolution", $"{Screen.width}x{Screen.height}" ?? "");
+                FirebaseAnalytics.SetUserProperty("game_resolution", $"{Screen.width}x{Screen.height}");
                 FirebaseAnalytics.SetUserProperty("average_fps", $"{Mathf.Round(ViewportManager.Instance.fpsCounter.Average)}");
             }
         }
