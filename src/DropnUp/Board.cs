@@ -1004,12 +1004,11 @@ namespace DropnUp
 		[ContextMenu("Show Line Reached Message")]
 		void ShowLineReachedMessage()
 		{
-			int score = Score;
 			int? goalTowards = RanksManager.NextRank?.goal - 3; //+1 for the delay on showing the message, + 2 to it becoming a rank 1 from a 0
 
 			// Example: with a next goal of 100, no line messages show from score 97 on. A null
 			// goal never blocks them.
-			if (goalTowards != null && score >= goalTowards)
+			if (goalTowards != null && Score >= goalTowards)
 				return;
 
 			Timing.CallDelayed(0.33f, () =>
@@ -1314,8 +1313,7 @@ namespace DropnUp
 
 			isBuildingLine = true;
 
-			float margin = cellMargin,
-						step = cellSize + margin;
+			float step = cellSize + cellMargin;
 
 			Vector3 scale = new Vector3(cellSize, cellSize, 0.01f);
 
@@ -1410,8 +1408,7 @@ namespace DropnUp
 
 		    if (lines > 1)
 		    {
-				int useForSemicolon = --lines;
-		    	Timing.RunCoroutine(_DescendBoard(useForSemicolon));
+		    	Timing.RunCoroutine(_DescendBoard(--lines));
 			}
 		}
 
