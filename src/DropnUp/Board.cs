@@ -1372,31 +1372,31 @@ namespace DropnUp
 
 		    // One line height downward. The sign flips when the launcher moves with the board, and
 		    // that value is what OnBoardMoved receives.
-		    float linesToMove = -cellSize - cellMargin;
+		    float changeY = -cellSize - cellMargin;
 
 		    if (pieceLauncher.WillMoveWithBoard(LinesMoved))
-		        linesToMove *= -1;
+		        changeY *= -1;
 
 			// Lowering the board moves Baseline with it and adds one LineHeight to
 			// distanceDescended, which keeps line parity correct.
 			if (!pieceLauncher.WillMoveWithBoard(LinesMoved))
 			{
-			    ObjectManager.MoveY(gameObject, linesToMove);
-			    Baseline.y += linesToMove;
+			    ObjectManager.MoveY(gameObject, changeY);
+			    Baseline.y += changeY;
 
-			    distanceDescended -= linesToMove;
+			    distanceDescended -= changeY;
 
 			    ++LinesDescended;
 			}
 			else if (linesUntilStandardSize > LinesMoved)
 			{
-				float standardFade = cellRenderer.sharedMaterial.GetFloat(ID_FADE_END);
+				float fadeEnd = cellRenderer.sharedMaterial.GetFloat(ID_FADE_END);
 
 				// Each step raises the fade end by (standard - initial + responsive term) / steps.
 				// Example: (0.9 - 0.725 + 0) / 3 ≈ 0.058 per move at ResponsiveRatio 1, stopping
 				// once standard is reached.
-				if (standardFade < CellStandardFadeEnd)
-					cellRenderer.sharedMaterial.SetFloat(ID_FADE_END, standardFade + (CellStandardFadeEnd - cellInitialFadeEnd + cellFadeResponsiveRatio * (1 - ResponsiveManager.Instance.ResponsiveRatio)) / CellFadeSteps);
+				if (fadeEnd < CellStandardFadeEnd)
+					cellRenderer.sharedMaterial.SetFloat(ID_FADE_END, fadeEnd + (CellStandardFadeEnd - cellInitialFadeEnd + cellFadeResponsiveRatio * (1 - ResponsiveManager.Instance.ResponsiveRatio)) / CellFadeSteps);
 
 				if (LinesMoved > 1)
 					topLineY += LineHeight;
@@ -1404,7 +1404,7 @@ namespace DropnUp
 
 		    Timing.RunCoroutine(_GenerateLine(topLineY));
 
-			EventManager.Trigger_OnBoardMoved(linesToMove);
+			EventManager.Trigger_OnBoardMoved(changeY);
 
 		    if (lines > 1)
 		    {
