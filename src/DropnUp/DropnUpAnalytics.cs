@@ -143,7 +143,7 @@ namespace DropnUp {
 
             // FPS and game resolution are sent only when a ViewportManager exists.
             if(ViewportManager.Instance != null) {
-                FirebaseAnalytics.SetUserProperty("game_resolution", $"{Screen.width}x{Screen.height}" ?? "");
+                FirebaseAnalytics.SetUserProperty("game_resolution", $"{Screen.width}x{Screen.height}");
                 FirebaseAnalytics.SetUserProperty("average_fps", $"{Mathf.Round(ViewportManager.Instance.fpsCounter.Average)}");
             }
         }
@@ -325,7 +325,7 @@ namespace DropnUp {
                 new Parameter("currency", product.metadata.isoCurrencyCode),
                 new Parameter("price", (double)(float)product.metadata.localizedPrice),
                 new Parameter("balance", balance),
-                new Parameter("level", (long)Player.gamesPlayed),
+                new Parameter("level", Player.gamesPlayed),
                 new Parameter("transaction_id", product.transactionID),
                 new Parameter("country", LocalizationManager.CurrentLanguageCode.ToUpperInvariant())
             );
