@@ -124,14 +124,14 @@ namespace DropnUp
         private void MoveBoard(float targetY)
         {
             var pos = Board.instance.gameObject.transform.position;
-            float change = pos.y;
+            float previousY = pos.y;
             pos.y = targetY;
             Board.instance.gameObject.transform.position = pos;
 
             // Baseline and descent distance follow the board, so game logic sees no change in
             // relative position.
-            Board.instance.Baseline.y += pos.y - change;
-            Board.instance.distanceDescended -= pos.y - change;
+            Board.instance.Baseline.y += pos.y - previousY;
+            Board.instance.distanceDescended -= pos.y - previousY;
         }
 
         private void ScaleBoard(Vector3 scaleFactor) => Board.instance.gameObject.transform.localScale = Vector3.Scale(Board.instance.gameObject.transform.localScale, scaleFactor);
