@@ -208,8 +208,7 @@ namespace DropnUp
                 {
                     // The value arrives as a string even though rewardValue is a float, so it is
                     // turned into a whole count here.
-                    int valueAsInt = val.ToInt();
-                    RewindPowerup.Instance.Rewinds += valueAsInt;
+                    RewindPowerup.Instance.Rewinds += val.ToInt();
                     if (playSoundOnReward)
                     {
                         SFX.Play(SFX.Global.ExtraLifeReceived);

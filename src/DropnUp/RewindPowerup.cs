@@ -736,8 +736,7 @@ namespace DropnUp
 
             for (var i = 0; i < trackers.Length; i++)
             {
-                var tracker = trackers[i];
-                tracker.RewindAllMoves(_ => { }, () => rewindsCompleted++);
+                trackers[i].RewindAllMoves(_ => { }, () => rewindsCompleted++);
             }
             
             if (LaunchingPiece != null)
