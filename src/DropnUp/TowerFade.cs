@@ -27,7 +27,6 @@ namespace DropnUp
             {
                 Instance.SetY(y == -1 ? Instance.defaultY : y);
                 Instance.gameObject.SetActive(true);
-                return;
             });
         }
 
