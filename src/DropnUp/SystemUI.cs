@@ -18,7 +18,6 @@ namespace DropnUp
                 // turning them back on rebuilds them through the theme.
                 foreach (var particleSystem in System.MainCamera.GetComponentsInChildren<ParticleSystem>())
                 {
-                    #pragma warning disable
                     if (particleSystem.CompareTag("SkyParticles"))
                     {
                         Destroy(particleSystem.gameObject);
