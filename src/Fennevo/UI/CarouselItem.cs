@@ -124,8 +124,8 @@ namespace Fennevo.UI
         {
             // A press that moves less than the click threshold counts as a click rather than a
             // drag.
-            float downX = Mathf.Abs(mouseDownX - Input.mousePosition.x);
-            if (downX < carousel.clickThreshold)
+            float dragDistance = Mathf.Abs(mouseDownX - Input.mousePosition.x);
+            if (dragDistance < carousel.clickThreshold)
             {
                 carousel.isScrollingByClick = true;
                 PerformClick();
