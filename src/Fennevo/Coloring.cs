@@ -113,12 +113,12 @@ namespace Fennevo
             UnityEngine.Color.RGBToHSV(baseColor, out float hue, out float saturation, out float brightness);
             // When complementary is set, the hue from GetComplementaryHue replaces the base
             // colour's own hue.
-            float allHue = complementary ? GetComplementaryHue(baseColor) : hue;
+            float newHue = complementary ? GetComplementaryHue(baseColor) : hue;
             // A zero hueChange leaves the hue as it is; otherwise the change is added and the sum
             // wrapped into 0–1 by Mathf.Repeat.
             if (hueChange != 0)
             {
-                allHue = Mathf.Repeat(allHue + hueChange, 1f);
+                newHue = Mathf.Repeat(newHue + hueChange, 1f);
             }
             // A positive change moves the value toward 1 by that fraction of the remaining gap and
             // a negative one toward 0 by that fraction of the value: saturation 0.4 with a change
@@ -129,7 +129,7 @@ namespace Fennevo
             // overriding the scaled result above.
             saturation = saturationChange == 1f ? 1f : saturationChange == -1f ? 0f : saturation;
             brightness = brightnessChange == 1f ? 1f : brightnessChange == -1f ? 0f : brightness;
-            return UnityEngine.Color.HSVToRGB(allHue, saturation, brightness);
+            return UnityEngine.Color.HSVToRGB(newHue, saturation, brightness);
         }
 
         public static float GetComplementaryHue(UnityEngine.Color color)
