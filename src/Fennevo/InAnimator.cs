@@ -80,8 +80,8 @@ namespace Fennevo
                 {
                     // Yields before stepping so each frame's DeltaTime is added once.
                     yield return 0;
-                    float timeChange = (intensity * Timing.DeltaTime / duration);
-                    currentScale += new Vector3(timeChange, timeChange, timeChange);
+                    float scaleChange = (intensity * Timing.DeltaTime / duration);
+                    currentScale += new Vector3(scaleChange, scaleChange, scaleChange);
                     target.transform.localScale = currentScale;
                 }
 
@@ -90,8 +90,8 @@ namespace Fennevo
                 while (currentScale.x > originalScale.x) // return to original size
                 {
                     yield return 0;
-                    float timeChange = (intensity * Timing.DeltaTime / duration);
-                    currentScale -= new Vector3(timeChange, timeChange, timeChange);
+                    float scaleChange = (intensity * Timing.DeltaTime / duration);
+                    currentScale -= new Vector3(scaleChange, scaleChange, scaleChange);
                     target.transform.localScale = currentScale;
                 }
 
