@@ -80,11 +80,10 @@ namespace Fennevo.UI
                 return;
             }
             centerDistance = CalculateCenterDistance();
-            float maxScaleDistance = transitionDistance;
             // The factor exceeds 1 past the transition distance, but Lerp clamps it, so the scale
             // never drops below minScale. Example: distance 0.5 with transition 1 gives a factor
             // of 0.5, so with min .7 and max 1 the scale is 0.85.
-            float factor = centerDistance / maxScaleDistance;
+            float factor = centerDistance / transitionDistance;
             float s = Mathf.Lerp(maxScale, minScale, factor);
             
             transform.localScale = Vector3.Scale(originalScale, new Vector3(s, s, s));
