@@ -151,8 +151,7 @@ namespace Fennevo
 
             // Fades from the current alpha, so an object that is already partly faded reaches 0 in
             // the full duration anyway.
-            var original = Coloring.GetColor(target);
-            float startAlpha = original.a;
+            float startAlpha = Coloring.GetColor(target).a;
             return Timing.RunCoroutine(_Transition(
                 (float progress) => { Coloring.SetTransparency(target, Mathf.Lerp(startAlpha, 0, progress)); },
                 target, duration, onTransitionEnd
