@@ -80,8 +80,8 @@ namespace Fennevo
                 {
                     // Yields before stepping so each frame's DeltaTime is added once.
                     yield return 0;
-                    float timeChange = (intensity * Timing.DeltaTime / duration);
-                    currentScale += new Vector3(timeChange, timeChange, timeChange);
+                    float scaleChange = (intensity * Timing.DeltaTime / duration);
+                    currentScale += new Vector3(scaleChange, scaleChange, scaleChange);
                     target.transform.localScale = currentScale;
                 }
 
@@ -90,8 +90,8 @@ namespace Fennevo
                 while (currentScale.x > originalScale.x) // return to original size
                 {
                     yield return 0;
-                    float timeChange = (intensity * Timing.DeltaTime / duration);
-                    currentScale -= new Vector3(timeChange, timeChange, timeChange);
+                    float scaleChange = (intensity * Timing.DeltaTime / duration);
+                    currentScale -= new Vector3(scaleChange, scaleChange, scaleChange);
                     target.transform.localScale = currentScale;
                 }
 
@@ -151,8 +151,7 @@ namespace Fennevo
 
             // Fades from the current alpha, so an object that is already partly faded reaches 0 in
             // the full duration anyway.
-            var original = Coloring.GetColor(target);
-            float startAlpha = original.a;
+            float startAlpha = Coloring.GetColor(target).a;
             return Timing.RunCoroutine(_Transition(
                 (float progress) => { Coloring.SetTransparency(target, Mathf.Lerp(startAlpha, 0, progress)); },
                 target, duration, onTransitionEnd
