@@ -19,7 +19,7 @@ namespace TFHC_ForceShield_Shader_Sample {
 				// places the aim point.
 				Vector3 shootaim = new Vector3(Input.mousePosition.x, Input.mousePosition.y, distance);
 				shootaim = Camera.main.ScreenToWorldPoint(shootaim);
-				Rigidbody instance = Instantiate(bullet, transform.position, Quaternion.identity) as Rigidbody;
+				Rigidbody instance = Instantiate(bullet, transform.position, Quaternion.identity);
 
 				instance.transform.LookAt(shootaim);
 
