@@ -77,7 +77,7 @@ namespace DropnUp
 			ClearGameplayMessages();
 
 			// Create lives:
-			int lives = (int) Board.instance.lives;
+			int lives = Board.instance.lives;
 			// The template must be enabled while cloning so every copy starts enabled; it is
 			// hidden again once the row is built.
 			heart.enabled = true;

@@ -53,7 +53,7 @@ namespace DropnUp
             Initialize ("Camera - After");
 
             if (!Player.Instance.data.hasCompletedTutorial) { rotateInstruction.SetActive (false); }
-            if (!(bool)Player.Instance.data.hasPowerUps) { rewindInstruction.SetActive (false); }
+            if (!Player.Instance.data.hasPowerUps) { rewindInstruction.SetActive (false); }
 
             // The background hint appears only for players past the tutorial who have never used
             // the background button; it takes the instruction's place.
@@ -96,7 +96,7 @@ namespace DropnUp
 
         public static void HideUI()
         {
-            if (Instance == null || (UnityEngine.Object)Instance.canvasGroup == (UnityEngine.Object)null)
+            if (Instance == null || Instance.canvasGroup == null)
             {
                 return;
             }
