@@ -259,7 +259,7 @@ namespace DropnUp
 			}
 			lastTextTime = Time.time;
 			position.z = -3;
-			GameObject _text = Instantiate(this.gameplayMessageTemplate.gameObject, this.gameplayMessageTemplate.transform.parent);;
+			GameObject _text = Instantiate(this.gameplayMessageTemplate.gameObject, this.gameplayMessageTemplate.transform.parent);
 			_text.SetActive(true);
 			Fennevo.ObjectManager.SetResponsivePositioning(_text, position, System.MainCamera);
 			Text textComponent = _text.GetComponent<Text>();
