@@ -157,10 +157,9 @@ namespace DropnUp
 		public void GoToMainMenu()
 		{
 			Fennevo.Audio.SFX.OnButtonClick();
-			ScreenName analyticsEvent = ScreenName.MainMenu;
 			Dictionary<string, object> data = new Dictionary<string, object>();
 			data.Add("from_screen", ScreenName.Pause);
-			AnalyticsEvent.ScreenVisit(analyticsEvent, data);
+			AnalyticsEvent.ScreenVisit(ScreenName.MainMenu, data);
 			ReloadGame();
 			leavingGame = true;
 		}
