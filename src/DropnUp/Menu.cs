@@ -84,7 +84,7 @@ namespace DropnUp
             // CameraManager.FindCamera.
             var camera = targetCameraName switch {
                 null => System.MainCamera,
-                var scenePath => CameraManager.FindCamera(scenePath)
+                var cameraName => CameraManager.FindCamera(cameraName)
             };
 
             foreach(var c in canvas)
