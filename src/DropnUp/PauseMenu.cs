@@ -140,7 +140,7 @@ namespace DropnUp
 		public void RestartGame()
 		{
 			Fennevo.Audio.SFX.OnButtonClick();
-            Action<bool> onReviveCallback = delegate(bool showedAd)
+            Action<bool> onClosed = delegate(bool showedAd)
             {
 				System.RunOnNextFrame(()=>
 					{
@@ -151,7 +151,7 @@ namespace DropnUp
 						restartingGame = true;
 					}, null);
 			};
-			AdsManager.Instance.OnGameRestarting(onReviveCallback);
+			AdsManager.Instance.OnGameRestarting(onClosed);
 		}
 
 		public void GoToMainMenu()
