@@ -77,7 +77,7 @@ namespace DropnUp
 			ClearGameplayMessages();
 
 			// Create lives:
-			int lives = (int) Board.instance.lives;
+			int lives = Board.instance.lives;
 			// The template must be enabled while cloning so every copy starts enabled; it is
 			// hidden again once the row is built.
 			heart.enabled = true;
@@ -259,7 +259,7 @@ namespace DropnUp
 			}
 			lastTextTime = Time.time;
 			position.z = -3;
-			GameObject _text = Instantiate(this.gameplayMessageTemplate.gameObject, this.gameplayMessageTemplate.transform.parent);;
+			GameObject _text = Instantiate(this.gameplayMessageTemplate.gameObject, this.gameplayMessageTemplate.transform.parent);
 			_text.SetActive(true);
 			Fennevo.ObjectManager.SetResponsivePositioning(_text, position, System.MainCamera);
 			Text textComponent = _text.GetComponent<Text>();

@@ -140,7 +140,7 @@ namespace DropnUp
 		public void RestartGame()
 		{
 			Fennevo.Audio.SFX.OnButtonClick();
-            Action<bool> onReviveCallback = delegate(bool showedAd)
+            Action<bool> onClosed = delegate(bool showedAd)
             {
 				System.RunOnNextFrame(()=>
 					{
@@ -151,16 +151,15 @@ namespace DropnUp
 						restartingGame = true;
 					}, null);
 			};
-			AdsManager.Instance.OnGameRestarting(onReviveCallback);
+			AdsManager.Instance.OnGameRestarting(onClosed);
 		}
 
 		public void GoToMainMenu()
 		{
 			Fennevo.Audio.SFX.OnButtonClick();
-			ScreenName analyticsEvent = ScreenName.MainMenu;
 			Dictionary<string, object> data = new Dictionary<string, object>();
 			data.Add("from_screen", ScreenName.Pause);
-			AnalyticsEvent.ScreenVisit(analyticsEvent, data);
+			AnalyticsEvent.ScreenVisit(ScreenName.MainMenu, data);
 			ReloadGame();
 			leavingGame = true;
 		}
