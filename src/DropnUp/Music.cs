@@ -60,7 +60,7 @@ namespace DropnUp
 				_volumeFactor = value;
 				// From a factor of 0 there is no volume left to rescale, so the track's volume times
 				// the new factor is set instead.
-				if (source != null) source.volume = float.IsInfinity(ratio) || float.IsNaN(ratio) ? CurrentMusic.volume * value : source.volume * ratio;
+				if (source != null) source.volume = float.IsFinite(ratio) ? source.volume * ratio : CurrentMusic.volume * value;
 			}
 		}
 		public static float TargetVolume => Instance.CurrentMusic.volume * Instance.VolumeFactor;
